@@ -1,0 +1,6 @@
+using UnityEngine;
+using UnityEngine.InputSystem.Users;
+
+public class MobileDisableAutoSwitchControls : MonoBehaviour
+{
+}
