@@ -21,6 +21,7 @@ public class ChairsSound : MonoBehaviour
     void Start()
     {
         dragSound = GetComponent<AudioSource>();
+        swapper = GetComponent<FootStepSwapper>();
     }
     void Update()
     {

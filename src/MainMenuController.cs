@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using Cinemachine;
 using TMPro;
 using UnityEngine.UI;
-using UnityCore;
 
 /// <summary>
 /// Drives every menu screen by toggling named bools on one canvas Animator; each Show/Hide pair

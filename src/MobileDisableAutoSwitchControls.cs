@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.InputSystem.Users;
 
 public class MobileDisableAutoSwitchControls : MonoBehaviour
 {

@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
-using UnityCore.Juice.Feedback;
 using System.Collections;
 using SavingSystem;
 using UnityEngine.UI;
-using NFMovement;
 
 /// <summary>
 /// Counts the achievement step once per save, since nftItemViewed is saved.

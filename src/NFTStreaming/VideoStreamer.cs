@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Video;
-using UnityEngine.Playables;
 using UnityEngine.Rendering;
 
 namespace NFTStreaming { 

@@ -7,6 +7,7 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 
 using SavingSystem;
+using NFTStreaming;
 
 namespace SavingSystem
 {

@@ -104,7 +104,7 @@ namespace NFTStreaming.MarketPlace
         public virtual void HandleJsonResponseFromLoadBalancer(UnityWebRequestAsyncOperation aResponse,
             string responseFormat)
         {
-            bool successful = false;
+            bool successful = aResponse.webRequest.result == UnityWebRequest.Result.Success;
 
             // The method does not return on failure. Logging continues and JsonTextDownloaded is
             // still called, so subclasses are reached in every case.

@@ -1,0 +1,305 @@
+// Stand-in for Unity's physics queries (colliders as world boxes, raycasts, trigger enter/exit,
+// CharacterController.Move), Rigidbody, Input fed by the host, and the Animator's parameters.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        [SerializeField] bool m_Enabled = true;
+        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
+        public bool isTrigger;
+        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+        internal virtual Vector3 LocalCenter => Vector3.zero;
+        internal virtual Vector3 LocalSize => Vector3.one;
+        public virtual Bounds bounds
+        {
+            get
+            {
+                var s = transform.lossyScale;
+                var size = Vector3.Scale(LocalSize, new Vector3(MathF.Abs(s.x), MathF.Abs(s.y), MathF.Abs(s.z)));
+                return new Bounds(transform.position + Vector3.Scale(LocalCenter, s), size);
+            }
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center;
+        public Vector3 size = Vector3.one;
+        internal override Vector3 LocalCenter => center;
+        internal override Vector3 LocalSize => size;
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f;
+        internal override Vector3 LocalCenter => center;
+        internal override Vector3 LocalSize => Vector3.one * radius * 2;
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f;
+        public float height = 2f;
+        internal override Vector3 LocalCenter => center;
+        internal override Vector3 LocalSize => new Vector3(radius * 2, Math.Max(height, radius * 2), radius * 2);
+    }
+
+    public class MeshCollider : Collider { }
+
+    /// <summary>A thin box on the terrain's ground plane, as wide and deep as its TerrainData.</summary>
+    public class TerrainCollider : Collider
+    {
+        public override Bounds bounds
+        {
+            get
+            {
+                var size = GetComponent<Terrain>()?.terrainData?.size ?? Vector3.one;
+                var p = transform.position;
+                return new Bounds(new Vector3(p.x + size.x / 2, p.y - 0.005f, p.z + size.z / 2), new Vector3(size.x, 0.01f, size.z));
+            }
+        }
+    }
+
+    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+
+    public class Rigidbody : Component
+    {
+        public bool isKinematic;
+        public float mass = 1f;
+        public Vector3 velocity;
+        public Vector3 position { get => transform.position; set => transform.position = value; }
+        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        {
+            if (isKinematic) return;
+            velocity += mode switch
+            {
+                ForceMode.Impulse => force / mass,
+                ForceMode.VelocityChange => force,
+                ForceMode.Acceleration => force * Time.deltaTime,
+                _ => force * Time.deltaTime / mass,
+            };
+        }
+    }
+
+    public class ControllerColliderHit
+    {
+        public CharacterController controller { get; internal set; }
+        public Collider collider { get; internal set; }
+        public Vector3 moveDirection { get; internal set; }
+        public float moveLength { get; internal set; }
+        public GameObject gameObject => collider.gameObject;
+        public Transform transform => collider.transform;
+        public Rigidbody rigidbody => collider.attachedRigidbody;
+    }
+
+    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+
+    public class CharacterController : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f;
+        public float height = 2f;
+        public float stepOffset = 0.3f;
+        public bool isGrounded { get; private set; }
+        public Vector3 velocity { get; private set; }
+        internal override Vector3 LocalCenter => center;
+        internal override Vector3 LocalSize => new Vector3(radius * 2, Math.Max(height, radius * 2), radius * 2);
+
+        /// <summary>Moves the horizontal part, then the vertical part; a part that would overlap a solid collider is not applied.</summary>
+        public CollisionFlags Move(Vector3 motion)
+        {
+            var flags = CollisionFlags.None;
+            var start = transform.position;
+            if (!enabled) return flags;
+            isGrounded = false;
+            foreach (var part in new[] { new Vector3(motion.x, 0, motion.z), new Vector3(0, motion.y, 0) })
+            {
+                if (part.sqrMagnitude == 0) continue;
+                var moved = bounds;
+                moved.center += part;
+                var blocker = Physics.Colliders().FirstOrDefault(c => !c.isTrigger && c.gameObject.transform.root != transform.root && c.bounds.Intersects(moved));
+                if (blocker == null) { transform.position += part; continue; }
+                flags |= part.y < 0 ? CollisionFlags.Below : part.y > 0 ? CollisionFlags.Above : CollisionFlags.Sides;
+                if (part.y < 0) isGrounded = true;
+                var hit = new ControllerColliderHit { controller = this, collider = blocker, moveDirection = part.normalized, moveLength = part.magnitude };
+                foreach (var mb in GetComponents<MonoBehaviour>()) Engine.Send(mb, "OnControllerColliderHit", hit);
+            }
+            velocity = Time.deltaTime > 0 ? (transform.position - start) / Time.deltaTime : Vector3.zero;
+            return flags;
+        }
+    }
+
+    public struct RaycastHit
+    {
+        public Collider collider { get; internal set; }
+        public Vector3 point { get; internal set; }
+        public float distance { get; internal set; }
+        public Transform transform => collider == null ? null : (collider.attachedRigidbody?.transform ?? collider.transform);
+        public Rigidbody rigidbody => collider?.attachedRigidbody;
+    }
+
+    public struct LayerMask
+    {
+        public int value;
+        public static implicit operator int(LayerMask m) => m.value;
+        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
+        static readonly string[] builtIn = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
+        public static int NameToLayer(string layerName) => layerName == null ? -1 : Array.IndexOf(builtIn, layerName);
+    }
+
+    public static class Physics
+    {
+        public const int DefaultRaycastLayers = ~(1 << 2);
+        static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+        internal static IEnumerable<Collider> Colliders() =>
+            Engine.Objects.Where(go => go.activeInHierarchy).SelectMany(go => go.components).OfType<Collider>().Where(c => c.enabled && c);
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        {
+            hitInfo = default;
+            var dir = direction.normalized;
+            float best = maxDistance;
+            foreach (var c in Colliders())
+            {
+                if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
+                if (Enter(origin, dir, c.bounds) is float t && t <= best)
+                {
+                    best = t;
+                    hitInfo = new RaycastHit { collider = c, distance = t, point = origin + dir * t };
+                }
+            }
+            return hitInfo.collider != null;
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+            => Raycast(origin, direction, out _, maxDistance, layerMask);
+
+        /// <summary>Where a ray from outside enters a box (slab test); null if it misses or starts inside.</summary>
+        static float? Enter(Vector3 o, Vector3 d, Bounds b)
+        {
+            float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
+            for (int i = 0; i < 3; i++)
+            {
+                float lo = b.min[i], hi = b.max[i];
+                if (MathF.Abs(d[i]) < 1e-8f)
+                {
+                    if (o[i] < lo || o[i] > hi) return null;
+                    continue;
+                }
+                float t1 = (lo - o[i]) / d[i], t2 = (hi - o[i]) / d[i];
+                tmin = Math.Max(tmin, Math.Min(t1, t2));
+                tmax = Math.Min(tmax, Math.Max(t1, t2));
+            }
+            return tmax >= tmin && tmin >= 0 ? tmin : null;
+        }
+
+        internal static void UpdateTriggers()
+        {
+            var list = Colliders().ToList();
+            var now = new HashSet<(Collider, Collider)>();
+            for (int i = 0; i < list.Count; i++)
+                for (int j = i + 1; j < list.Count; j++)
+                {
+                    Collider a = list[i], b = list[j];
+                    if ((a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && a.bounds.Intersects(b.bounds))
+                        now.Add(a.GetHashCode() < b.GetHashCode() ? (a, b) : (b, a));
+                }
+            var before = touching;
+            touching = now;
+            foreach (var (a, b) in now.Where(p => !before.Contains(p))) Notify("OnTriggerEnter", a, b);
+            var live = list.ToHashSet();
+            foreach (var (a, b) in before.Where(p => !now.Contains(p) && live.Contains(p.Item1) && live.Contains(p.Item2))) Notify("OnTriggerExit", a, b);
+        }
+
+        static void Notify(string message, Collider a, Collider b)
+        {
+            foreach (var mb in a.GetComponents<MonoBehaviour>()) Engine.Send(mb, message, b);
+            foreach (var mb in b.GetComponents<MonoBehaviour>()) Engine.Send(mb, message, a);
+        }
+
+        internal static void Reset() => touching = new HashSet<(Collider, Collider)>();
+    }
+
+    public enum KeyCode
+    {
+        None, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Insert, Home, End,
+        LeftShift = 304, Mouse0 = 323, Mouse1, Mouse2,
+    }
+
+    public static class Input
+    {
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        static readonly List<(KeyCode key, bool press)> queued = new List<(KeyCode, bool)>();
+        internal static Vector2 mouseDelta, frameMouse;
+
+        internal static void Press(KeyCode k) => queued.Add((k, true));
+        internal static void Release(KeyCode k) => queued.Add((k, false));
+
+        internal static void BeginFrame()
+        {
+            foreach (var (key, press) in queued)
+            {
+                if (press && held.Add(key)) down.Add(key);
+                if (!press && held.Remove(key)) up.Add(key);
+            }
+            queued.Clear();
+            frameMouse = mouseDelta;
+            mouseDelta = Vector2.zero;
+            InputSystem.InputAction.Dispatch(down);
+        }
+
+        internal static void EndFrame()
+        {
+            down.Clear();
+            up.Clear();
+        }
+
+        internal static void Reset()
+        {
+            held.Clear(); down.Clear(); up.Clear(); queued.Clear();
+            mouseDelta = frameMouse = Vector2.zero;
+            Physics.Reset();
+        }
+
+        public static bool GetKey(KeyCode key) => held.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => down.Contains(key);
+        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
+        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+        public static float GetAxis(string axisName) => axisName switch
+        {
+            "Mouse X" => frameMouse.x,
+            "Mouse Y" => frameMouse.y,
+            "Horizontal" => (GetKey(KeyCode.D) ? 1 : 0) - (GetKey(KeyCode.A) ? 1 : 0),
+            "Vertical" => (GetKey(KeyCode.W) ? 1 : 0) - (GetKey(KeyCode.S) ? 1 : 0),
+            _ => 0,
+        };
+    }
+
+    /// <summary>Holds parameters only; no state machine runs.</summary>
+    public class Animator : Behaviour
+    {
+        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        T Get<T>(string name) => parameters.TryGetValue(name, out var v) && v is T t ? t : default;
+        public void SetBool(string name, bool value) => parameters[name] = value;
+        public bool GetBool(string name) => Get<bool>(name);
+        public void SetInteger(string name, int value) => parameters[name] = value;
+        public int GetInteger(string name) => Get<int>(name);
+        public void SetFloat(string name, float value) => parameters[name] = value;
+        public float GetFloat(string name) => Get<float>(name);
+        public void SetTrigger(string name) => parameters[name] = true;
+        public void ResetTrigger(string name) => parameters[name] = false;
+    }
+}
