@@ -22,7 +22,7 @@ namespace UnityEngine
             var chain = new List<Type>();
             for (var t = type; t != null && t != typeof(object) && t != typeof(Object); t = t.BaseType) chain.Insert(0, t);
             return chain.SelectMany(t => t.GetFields(Fields)).Where(f =>
-                !f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized && !f.Name.Contains('<') &&
+                !f.IsStatic && !f.IsInitOnly && !f.Attributes.HasFlag(FieldAttributes.NotSerialized) && !f.Name.Contains('<') &&
                 (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serializable(f.FieldType));
         }
 
