@@ -440,6 +440,7 @@ namespace UnityEngine
             Time.time += Time.deltaTime;
             Input.BeginFrame();
             foreach (var action in Drain(NextFrame)) action();
+            Host.MainThread.Run();
             foreach (var action in EveryFrame.ToList()) action();
             foreach (var mb in Behaviours.ToList())
                 if (mb.running && !mb.started && !mb.destroyed) { mb.started = true; Send(mb, "Start"); }
@@ -488,6 +489,14 @@ namespace UnityEngine
 
         public static void AddScene(string name, Action build) => Scenes[name] = build;
 
+        /// <summary>Background work (decoding) that frames wait for, as they do for web requests.</summary>
+        internal static System.Threading.Tasks.Task<T> Track<T>(System.Threading.Tasks.Task<T> task)
+        {
+            lock (InFlight) InFlight.Add(task);
+            task.ContinueWith(t => { lock (InFlight) InFlight.Remove(t); });
+            return task;
+        }
+
         /// <summary>Loads a scene as the first scene of the player, and runs the frame that loads it.</summary>
         public static void LoadScene(string name)
         {
@@ -495,13 +504,31 @@ namespace UnityEngine
             Frame();
         }
 
-        /// <summary>Runs one frame. While web requests are in flight it waits for them up to the frame's length.</summary>
+        /// <summary>Runs one frame. While web requests are in flight it waits for them up to the frame's length.
+        /// As in Unity, await continuations of the game's code run on this thread, within frames.</summary>
         public static void Frame(float seconds = 1f / 60f)
         {
             System.Threading.Tasks.Task[] pending;
-            lock (InFlight) pending = InFlight.ToArray();
+            lock (InFlight) pending = InFlight.Where(t => !t.IsCompleted).ToArray();
             if (pending.Length > 0) System.Threading.Tasks.Task.WaitAny(pending, TimeSpan.FromSeconds(seconds));
-            Engine.Frame(seconds);
+            var previous = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(MainThread);
+            try { Engine.Frame(seconds); }
+            finally { System.Threading.SynchronizationContext.SetSynchronizationContext(previous); }
+        }
+
+        internal static readonly MainThreadContext MainThread = new MainThreadContext();
+
+        internal sealed class MainThreadContext : System.Threading.SynchronizationContext
+        {
+            readonly System.Collections.Concurrent.ConcurrentQueue<(System.Threading.SendOrPostCallback, object)> posted =
+                new System.Collections.Concurrent.ConcurrentQueue<(System.Threading.SendOrPostCallback, object)>();
+            public override void Post(System.Threading.SendOrPostCallback d, object state) => posted.Enqueue((d, state));
+            internal void Run()
+            {
+                for (int n = posted.Count; n > 0 && posted.TryDequeue(out var item); n--) item.Item1(item.Item2);
+            }
+            internal void Clear() => posted.Clear();
         }
 
         /// <summary>Runs frames for the given time, or until Application.Quit.</summary>
@@ -528,6 +555,7 @@ namespace UnityEngine
             SceneManager.Reset();
             Scenes.Clear();
             lock (InFlight) InFlight.Clear();
+            MainThread.Clear();
             Exceptions.Clear();
             QuitRequested = false;
             Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0;

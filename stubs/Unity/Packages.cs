@@ -287,7 +287,7 @@ namespace B83.Image.GIF
             return header == "GIF87a" || header == "GIF89a";
         }
 
-        public Task<GIFImage> Load(Stream stream, int startFrame) => Task.Run(() =>
+        public Task<GIFImage> Load(Stream stream, int startFrame) => Host.Track(Task.Run(() =>
         {
             var bytes = stream is MemoryStream ms ? ms.ToArray() : ReadAll(stream);
             var image = new GIFImage();
@@ -297,7 +297,7 @@ namespace B83.Image.GIF
             foreach (var (pixels, ms2) in frames.Skip(startFrame))
                 image.imageData.Add(new GIFImageData { colors = pixels, delay = ms2 / 1000f });
             return image;
-        });
+        }));
 
         static byte[] ReadAll(Stream s)
         {
@@ -336,7 +336,7 @@ namespace WebP.Experiment.Animation
     public static class WebPDecoderWrapper
     {
         /// <summary>The frames of an (animated) WebP with each frame's end time in milliseconds.</summary>
-        public static Task<List<(Texture2D, int)>> Decode(byte[] bytes) => Task.Run(() =>
+        public static Task<List<(Texture2D, int)>> Decode(byte[] bytes) => Host.Track(Task.Run(() =>
         {
             var frames = B83.Image.GIF.Frames.Decode(bytes, out int w, out int h);
             var result = new List<(Texture2D, int)>();
@@ -349,7 +349,7 @@ namespace WebP.Experiment.Animation
                 result.Add((tex, timestamp));
             }
             return result;
-        });
+        }));
     }
 
     /// <summary>Hands one frame at a time to OnRender, at the frames' timestamps.</summary>

@@ -172,7 +172,8 @@ namespace Game.Tests
             gallery.NFTDownloaded += () => downloaded++;
             gallery.NFTsFinishedDownloading += () => finished++;
 
-            Assert.True(Host.RunUntil(() => finished == 1 && Frame(gallery, "W").GetComponent<WebPStreamer>()?.IsPlaying == true, 10));
+            Assert.True(Host.RunUntil(() => finished == 1 && Frame(gallery, "W").GetComponent<WebPStreamer>()?.IsPlaying == true
+                                            && Frame(gallery, "G").GetComponent<MeshRenderer>().sharedMaterial.mainTexture != null, 10));
             Host.Run(0.5f);
 
             var p = Frame(gallery, "P");
