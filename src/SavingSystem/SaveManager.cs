@@ -381,13 +381,14 @@ namespace SavingSystem
 
         /// <summary>
         /// Assigns the new texture after 100 ms of real time, so paused time scale does not hold it
-        /// back; the timeStamp argument is not used.
+        /// back, and reports the slot's index through ScreenShotUpdated; the timeStamp argument is not used.
         /// </summary>
         IEnumerator LoadTextureDelay(SaveDataSlot SaveDataSlot, Texture2D screenshotTexture2D, string timeStamp)
         {
             yield return new WaitForSecondsRealtime(0.100f);
 
             SaveDataSlot.ScreenShot = screenshotTexture2D;
+            ScreenShotUpdated?.Invoke(savedDataSlots.IndexOf(SaveDataSlot));
         }
 
         private string GetSaveDataJSON(out SaveData saveData, int slotIndex)
