@@ -32,10 +32,11 @@ namespace UnityEngine
             var go = target as GameObject ?? (target as Component)?.gameObject;
             if (go) go.transform.root.gameObject.sceneData = SceneManager.DontDestroy;
         }
-        public static T FindObjectOfType<T>() where T : Object =>
+        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
+        public static T[] FindObjectsOfType<T>() where T : Object =>
             typeof(Component).IsAssignableFrom(typeof(T))
-                ? Engine.Objects.Where(go => go.activeInHierarchy).SelectMany(go => go.components).OfType<T>().FirstOrDefault(c => c)
-                : Engine.Objects.OfType<T>().FirstOrDefault();
+                ? Engine.Objects.Where(go => go.activeInHierarchy).SelectMany(go => go.components).OfType<T>().Where(c => c).ToArray()
+                : Engine.Objects.OfType<T>().ToArray();
         public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null, true);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
         {
