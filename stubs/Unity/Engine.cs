@@ -541,8 +541,12 @@ namespace UnityEngine
         /// <summary>Runs frames until the condition holds or the time passes; returns the condition.</summary>
         public static bool RunUntil(Func<bool> condition, float seconds, float frame = 1f / 60f)
         {
-            for (float t = 0; t < seconds && !condition(); t += frame) Frame(frame);
-            return condition();
+            for (float t = 0; ; t += frame)
+            {
+                if (condition()) return true;
+                if (t >= seconds) return false;
+                Frame(frame);
+            }
         }
 
         public static void Press(KeyCode key) => Input.Press(key);
