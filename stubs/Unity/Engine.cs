@@ -255,8 +255,6 @@ namespace UnityEngine
     {
         Action<AsyncOperation> handlers;
         public bool isDone { get; private set; }
-        public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed
         {
             add { if (isDone) value(this); else handlers += value; }
@@ -277,7 +275,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
-        public static float realtimeSinceStartup => unscaledTime;
     }
 
     /// <summary>The engine's internal bookkeeping: objects, life cycle messages, frames.</summary>
@@ -578,17 +575,8 @@ namespace UnityEngine
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-
-    public class UnityEvent
-    {
-        UnityAction listeners;
-        public void AddListener(UnityAction call) => listeners += call;
-        public void RemoveListener(UnityAction call) => listeners -= call;
-        public void Invoke() => listeners?.Invoke();
-    }
 
     public class UnityEvent<T0>
     {
@@ -616,8 +604,6 @@ namespace UnityEngine.SceneManagement
         public string name => data?.name;
         public bool isLoaded => data != null && data.loaded;
         public bool IsValid() => isLoaded;
-        public static bool operator ==(Scene a, Scene b) => a.data == b.data;
-        public static bool operator !=(Scene a, Scene b) => a.data != b.data;
     }
 
     public static class SceneManager
@@ -626,7 +612,6 @@ namespace UnityEngine.SceneManagement
         internal static SceneData Active;
         internal static readonly SceneData DontDestroy = new SceneData { name = "DontDestroyOnLoad", loaded = true };
         public static event Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static int sceneCount => loaded.Count;
 
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(sceneName, mode);
 

@@ -142,11 +142,6 @@ namespace UnityEngine
             if (doc.RootElement.ValueKind != JsonValueKind.Object) throw new ArgumentException("JSON must represent an object type.");
             return Read(doc.RootElement, type, 0);
         }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            using var doc = JsonDocument.Parse(json);
-            Fill(doc.RootElement, objectToOverwrite, 0);
-        }
 
         static void Fill(JsonElement e, object target, int depth)
         {

@@ -10,14 +10,12 @@ using SkiaSharp;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
     public class Texture : Object
     {
         public virtual int width { get; protected set; }
         public virtual int height { get; protected set; }
-        public FilterMode filterMode { get; set; }
     }
 
     /// <summary>Pixels are Color32, rows bottom-up as in Unity.</summary>
@@ -25,12 +23,7 @@ namespace UnityEngine
     {
         Color32[] pixels;
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
-        {
-            Resize(width, height);
-            format = textureFormat;
-        }
-        public TextureFormat format { get; }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) => Resize(width, height);
         void Resize(int w, int h)
         {
             width = w;
@@ -104,7 +97,6 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
-        public static RenderTexture active { get; set; }
     }
 
     public class Sprite : Object
@@ -112,31 +104,25 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect textureRect { get; private set; }
         public Bounds bounds { get; private set; }
-        public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
             var size = new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0);
             var center = new Vector3((0.5f - pivot.x) * size.x, (0.5f - pivot.y) * size.y, 0);
-            return new Sprite { texture = texture, textureRect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, bounds = new Bounds(center, size) };
+            return new Sprite { texture = texture, textureRect = rect, pixelsPerUnit = pixelsPerUnit, bounds = new Bounds(center, size) };
         }
     }
 
-    public class Shader : Object
-    {
-        public static Shader Find(string name) => new Shader { name = name };
-    }
+    public class Shader : Object { }
 
     public class Material : Object
     {
         public Texture mainTexture { get; set; }
-        public Color color { get; set; } = Color.white;
         public Material(Shader shader) { }
         public Material(Material source)
         {
             name = source.name;
             mainTexture = source.mainTexture;
-            color = source.color;
         }
     }
 
@@ -189,18 +175,15 @@ namespace UnityEngine
             .SelectMany(g => g.components).OfType<Camera>().Where(c => c.enabled).ToArray();
     }
 
-    public enum LightType { Spot, Directional, Point }
     public class Light : Behaviour
     {
         public float intensity = 1f;
-        public Color color = Color.white;
     }
 
     public static class RenderSettings
     {
         public static Color fogColor { get; set; }
         public static float fogDensity { get; set; }
-        public static bool fog { get; set; }
     }
 
     public class TerrainLayer : Object { }
@@ -253,11 +236,6 @@ namespace UnityEngine
             Array.Copy(data, 0, this.data, offsetSamples * channels, Math.Min(data.Length, this.data.Length - offsetSamples * channels));
             return true;
         }
-        public bool GetData(float[] data, int offsetSamples)
-        {
-            Array.Copy(this.data, offsetSamples * channels, data, 0, Math.Min(data.Length, this.data.Length - offsetSamples * channels));
-            return true;
-        }
     }
 
     public enum FFTWindow { Rectangular, Triangle, Hamming, Hanning, Blackman, BlackmanHarris }
@@ -269,7 +247,6 @@ namespace UnityEngine
         public float volume = 1f;
         public bool mute;
         public bool loop;
-        public bool playOnAwake;
         float startedAt, pausedAt = -1;
         bool playing;
         float oneShotEnd = -1;
@@ -297,7 +274,6 @@ namespace UnityEngine
         }
         public void Stop() { playing = false; pausedAt = -1; oneShotEnd = -1; }
         public void Pause() { if (playing && pausedAt < 0) pausedAt = Time.unscaledTime; }
-        public void UnPause() => Play();
         public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f)
         {
             if (isActiveAndEnabled && oneShot != null) oneShotEnd = Math.Max(oneShotEnd, Time.unscaledTime + oneShot.length);
@@ -373,7 +349,6 @@ namespace UnityEngine
     public static class Cursor
     {
         public static CursorLockMode lockState { get; set; }
-        public static bool visible { get; set; } = true;
         /// <summary>The texture last set (stand-in only, for the host to read).</summary>
         public static Texture2D Current { get; private set; }
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) => Current = texture;
@@ -398,11 +373,7 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool Quiet { get; set; }
-        static void Write(string kind, object message)
-        {
-            if (!Quiet) Console.WriteLine(kind + message);
-        }
+        static void Write(string kind, object message) => Console.WriteLine(kind + message);
         public static void Log(object message) => Write("", message);
         public static void LogWarning(object message) => Write("Warning: ", message);
         public static void LogError(object message) => Write("Error: ", message);
@@ -428,19 +399,12 @@ namespace UnityEngine
             Directory.CreateDirectory(Application.persistentDataPath);
             System.IO.File.WriteAllText(File, JsonSerializer.Serialize(Values));
         }
-        public static bool HasKey(string key) => Values.ContainsKey(key);
         public static float GetFloat(string key, float defaultValue = 0) => Values.TryGetValue(key, out var v) ? v.GetSingle() : defaultValue;
         public static void SetFloat(string key, float value) => Set(key, value);
-        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) ? v.GetInt32() : defaultValue;
-        public static void SetInt(string key, int value) => Set(key, value);
-        public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) ? v.GetString() : defaultValue;
-        public static void SetString(string key, string value) => Set(key, value);
-        public static void Save() { }
         internal static void Reset() => values = null;
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field)]
@@ -526,12 +490,8 @@ namespace UnityEngine.Video
         public bool isPlaying { get; private set; }
         public event EventHandler prepareCompleted;
         public delegate void EventHandler(VideoPlayer source);
-        readonly HashSet<ushort> audioTracks = new HashSet<ushort>();
-        public void EnableAudioTrack(ushort trackIndex, bool enabled)
-        {
-            if (enabled) audioTracks.Add(trackIndex); else audioTracks.Remove(trackIndex);
-        }
-        public bool IsAudioTrackEnabled(ushort trackIndex) => audioTracks.Contains(trackIndex);
+        /// <summary>No audio is decoded, so there is no track to switch.</summary>
+        public void EnableAudioTrack(ushort trackIndex, bool enabled) { }
         public void Prepare()
         {
             Engine.NextFrame.Add(() =>

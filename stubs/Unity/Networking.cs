@@ -21,7 +21,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; }
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
-        public long responseCode { get; private set; }
         public ulong downloadedBytes { get; private set; }
         public bool isDone { get; private set; }
 
@@ -46,7 +45,6 @@ namespace UnityEngine.Networking
                 Engine.EveryFrame.Remove(Poll);
                 lock (Host.InFlight) Host.InFlight.Remove(task);
                 var (status, body, failure) = task.Result;
-                responseCode = status;
                 if (failure != null) Finish(Result.ConnectionError, failure);
                 else
                 {

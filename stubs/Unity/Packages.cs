@@ -65,7 +65,6 @@ namespace TMPro
         public string text = "";
     }
     public class TextMeshProUGUI : TMP_Text { }
-    public class TextMeshPro : TMP_Text { }
 
     public class TMP_Dropdown : Behaviour
     {
@@ -105,17 +104,12 @@ namespace UnityEngine.InputSystem
     {
         static readonly List<InputAction> enabledActions = new List<InputAction>();
         readonly KeyCode key;
-        public string name { get; }
-        public bool enabled { get; private set; }
+        bool enabled;
         public event Action<CallbackContext> performed;
-        public struct CallbackContext
-        {
-            public InputAction action { get; internal set; }
-        }
+        public struct CallbackContext { }
 
         public InputAction(string name = null, string binding = null)
         {
-            this.name = name;
             var control = binding?.Split('/').Last() ?? "";
             key = Enum.TryParse(control, true, out KeyCode k) ? k : KeyCode.None;
         }
@@ -125,7 +119,7 @@ namespace UnityEngine.InputSystem
         internal static void Dispatch(ICollection<KeyCode> pressed)
         {
             foreach (var a in enabledActions.ToList())
-                if (a.enabled && pressed.Contains(a.key)) a.performed?.Invoke(new CallbackContext { action = a });
+                if (a.enabled && pressed.Contains(a.key)) a.performed?.Invoke(new CallbackContext());
         }
     }
 }
@@ -140,10 +134,8 @@ namespace Unity.Collections
         sealed class Buffer { internal T[] items; }
         readonly Buffer buffer;
         public NativeArray(T[] array, Allocator allocator) => buffer = new Buffer { items = (T[])array.Clone() };
-        public NativeArray(int length, Allocator allocator) => buffer = new Buffer { items = new T[length] };
         public bool IsCreated => buffer?.items != null;
         public int Length => buffer?.items?.Length ?? 0;
-        public T this[int i] { get => buffer.items[i]; set => buffer.items[i] = value; }
         public T[] ToArray() => (T[])(buffer?.items ?? throw new ObjectDisposedException("NativeArray")).Clone();
         public void Dispose()
         {
@@ -157,7 +149,6 @@ namespace Unity.Collections
             readonly T[] items;
             internal ReadOnly(T[] items) => this.items = items;
             public int Length => items.Length;
-            public T this[int i] => items[i];
             public T[] ToArray() => (T[])items.Clone();
         }
     }

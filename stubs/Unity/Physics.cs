@@ -33,14 +33,6 @@ namespace UnityEngine
         internal override Vector3 LocalSize => size;
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-        internal override Vector3 LocalCenter => center;
-        internal override Vector3 LocalSize => Vector3.one * radius * 2;
-    }
-
     public class CapsuleCollider : Collider
     {
         public Vector3 center;
@@ -49,8 +41,6 @@ namespace UnityEngine
         internal override Vector3 LocalCenter => center;
         internal override Vector3 LocalSize => new Vector3(radius * 2, Math.Max(height, radius * 2), radius * 2);
     }
-
-    public class MeshCollider : Collider { }
 
     /// <summary>A thin box on the terrain's ground plane, as wide and deep as its TerrainData.</summary>
     public class TerrainCollider : Collider
@@ -93,10 +83,6 @@ namespace UnityEngine
         public CharacterController controller { get; internal set; }
         public Collider collider { get; internal set; }
         public Vector3 moveDirection { get; internal set; }
-        public float moveLength { get; internal set; }
-        public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
-        public Rigidbody rigidbody => collider.attachedRigidbody;
     }
 
     public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
@@ -128,7 +114,7 @@ namespace UnityEngine
                 if (blocker == null) { transform.position += part; continue; }
                 flags |= part.y < 0 ? CollisionFlags.Below : part.y > 0 ? CollisionFlags.Above : CollisionFlags.Sides;
                 if (part.y < 0) isGrounded = true;
-                var hit = new ControllerColliderHit { controller = this, collider = blocker, moveDirection = part.normalized, moveLength = part.magnitude };
+                var hit = new ControllerColliderHit { controller = this, collider = blocker, moveDirection = part.normalized };
                 foreach (var mb in GetComponents<MonoBehaviour>()) Engine.Send(mb, "OnControllerColliderHit", hit);
             }
             velocity = Time.deltaTime > 0 ? (transform.position - start) / Time.deltaTime : Vector3.zero;
@@ -139,10 +125,7 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
         public Transform transform => collider == null ? null : (collider.attachedRigidbody?.transform ?? collider.transform);
-        public Rigidbody rigidbody => collider?.attachedRigidbody;
     }
 
     public struct LayerMask
@@ -173,7 +156,7 @@ namespace UnityEngine
                 if (Enter(origin, dir, c.bounds) is float t && t <= best)
                 {
                     best = t;
-                    hitInfo = new RaycastHit { collider = c, distance = t, point = origin + dir * t };
+                    hitInfo = new RaycastHit { collider = c };
                 }
             }
             return hitInfo.collider != null;
@@ -275,9 +258,7 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
         public static float GetAxis(string axisName) => axisName switch
         {
             "Mouse X" => frameMouse.x,
@@ -300,6 +281,5 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => parameters[name] = value;
         public float GetFloat(string name) => Get<float>(name);
         public void SetTrigger(string name) => parameters[name] = true;
-        public void ResetTrigger(string name) => parameters[name] = false;
     }
 }
