@@ -37,7 +37,6 @@ namespace UnityEngine
             typeof(Component).IsAssignableFrom(typeof(T))
                 ? Engine.Objects.Where(go => go.activeInHierarchy).SelectMany(go => go.components).OfType<T>().Where(c => c).ToArray()
                 : Engine.Objects.OfType<T>().ToArray();
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null, true);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
         {
             var source = original as GameObject ?? ((Component)(object)original).gameObject;
@@ -564,6 +563,7 @@ namespace UnityEngine
             Time.timeScale = 1;
             Time.frameCount = 0;
             Input.Reset();
+            Physics.Reset();
             PlayerPrefs.Reset();
             Screen.Reset();
             Cursor.lockState = CursorLockMode.None;

@@ -252,7 +252,6 @@ namespace UnityEngine
         {
             held.Clear(); down.Clear(); up.Clear(); queued.Clear();
             mouseDelta = frameMouse = Vector2.zero;
-            Physics.Reset();
         }
 
         public static bool GetKey(KeyCode key) => held.Contains(key);

@@ -119,7 +119,9 @@ namespace Game.Tests
             Assert.Same(music, Raycast.NFTMusicDisplayControllerInstance.nftData);
 
             Raycast.NFTMusicSpecControllerInstance.CLoseNFTCanvas();
+            Raycast.NFTMusicSpecControllerInstance.ShowSpecsCard();
             Host.Run(1.2f);
+            Assert.False(Raycast.NFTMusicSpecControllerInstance.NFTCanvas.enabled);
             music.tag = "InteractiveGifObject";
             Click();
             Host.Run(0.7f);
