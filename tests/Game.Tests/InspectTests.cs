@@ -121,7 +121,7 @@ namespace Game.Tests
             Raycast.NFTMusicSpecControllerInstance.CLoseNFTCanvas();
             Raycast.NFTMusicSpecControllerInstance.ShowSpecsCard();
             Host.Run(1.2f);
-            Assert.False(Raycast.NFTMusicSpecControllerInstance.NFTCanvas.enabled);
+            Assert.False(Raycast.NFTMusicSpecControllerInstance.NFTCanvas.enabled || PauseManager.paused);
             music.tag = "InteractiveGifObject";
             Click();
             Host.Run(0.7f);
