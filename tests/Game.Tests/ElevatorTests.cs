@@ -70,13 +70,6 @@ namespace Game.Tests
             return animator;
         }
 
-        void Click()
-        {
-            Host.Press(KeyCode.Mouse0);
-            Host.Frame();
-            Host.Release(KeyCode.Mouse0);
-        }
-
         [Fact]
         public void A_call_button_brings_the_car_rings_and_opens_the_doors_ignoring_presses_meanwhile()
         {

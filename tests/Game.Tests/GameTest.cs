@@ -57,6 +57,14 @@ namespace Game.Tests
             Host.LoadScene(name);
         }
 
+        /// <summary>A left click: the button goes down for one frame.</summary>
+        protected static void Click()
+        {
+            Host.Press(KeyCode.Mouse0);
+            Host.Frame();
+            Host.Release(KeyCode.Mouse0);
+        }
+
         protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
         protected static void NoScriptErrors() => Assert.Empty(Host.Exceptions);

@@ -50,13 +50,6 @@ namespace Game.Tests
             return nft;
         }
 
-        static void Click()
-        {
-            Host.Press(KeyCode.Mouse0);
-            Host.Frame();
-            Host.Release(KeyCode.Mouse0);
-        }
-
         static void Group(params NFTData[] frames)
         {
             var group = new FrameGroup { FrameGroupID = frames[0].FrameID, Frames = new List<FrameDataGroup>() };

@@ -271,9 +271,7 @@ namespace Game.Tests
             void ClickAt(float x)
             {
                 hero.position = new Vector3(x, 1, 0);
-                Host.Press(KeyCode.Mouse0);
-                Host.Frame();
-                Host.Release(KeyCode.Mouse0);
+                Click();
             }
 
             ClickAt(0);
