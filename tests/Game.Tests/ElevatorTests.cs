@@ -70,6 +70,17 @@ namespace Game.Tests
             return animator;
         }
 
+        /// <summary>An order button inside the car, for the given floor, with a door per floor.</summary>
+        ElevatorOrderController Order(int levelRequest)
+        {
+            var order = Button("Order").With<ElevatorOrderController>();
+            (order.levelRequest, order.elevatorUpAndDown) = (levelRequest, elevator);
+            (order.elevatorBing, order.elevatorTravel) = (Scenes.Sound("Bing", order), Scenes.Sound("Travel", order, 30));
+            order.doorAnimator = Enumerable.Range(0, 3).Select(i => Scenes.Add<Animator>("Door" + i, order)).ToList();
+            foreach (var field in new[] { "liftAnimator", "buttonsAnimator" }) Animator(order, field);
+            return order;
+        }
+
         [Fact]
         public void A_call_button_brings_the_car_rings_and_opens_the_doors_ignoring_presses_meanwhile()
         {
@@ -117,14 +128,7 @@ namespace Game.Tests
         public void An_order_closes_the_doors_here_then_sends_the_car_and_opens_the_requested_floor()
         {
             ElevatorOrderController order = null;
-            LoadElevator(0, () =>
-            {
-                order = Button("Order").With<ElevatorOrderController>();
-                (order.levelRequest, order.OrderAnimationInt, order.elevatorUpAndDown) = (2, 1, elevator);
-                (order.elevatorBing, order.elevatorTravel) = (Scenes.Sound("Bing", order), Scenes.Sound("Travel", order, 30));
-                order.doorAnimator = Enumerable.Range(0, 3).Select(i => Scenes.Add<Animator>("Door" + i, order)).ToList();
-                foreach (var field in new[] { "liftAnimator", "buttonsAnimator" }) Animator(order, field);
-            });
+            LoadElevator(0, () => (order = Order(2)).OrderAnimationInt = 1);
             order.doorAnimator[0].SetBool("Doors", true);
             Host.Frame();
 
@@ -151,14 +155,7 @@ namespace Game.Tests
         public void An_order_for_the_floor_the_car_is_at_opens_its_doors_without_travelling()
         {
             ElevatorOrderController order = null;
-            LoadElevator(1, () =>
-            {
-                order = Scenes.Add<ElevatorOrderController>("Order");
-                (order.levelRequest, order.elevatorUpAndDown) = (1, elevator);
-                (order.elevatorBing, order.elevatorTravel) = (Scenes.Sound("Bing", order), Scenes.Sound("Travel", order, 30));
-                order.doorAnimator = Enumerable.Range(0, 3).Select(i => Scenes.Add<Animator>("Door" + i, order)).ToList();
-                foreach (var field in new[] { "liftAnimator", "buttonsAnimator" }) Animator(order, field);
-            });
+            LoadElevator(1, () => order = Order(1));
             Host.Frame();
             order.PlayAnimation();
             Host.Run(4f);
