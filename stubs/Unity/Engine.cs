@@ -439,9 +439,10 @@ namespace UnityEngine
             foreach (var action in Drain(NextFrame)) action();
             Host.MainThread.Run();
             foreach (var action in EveryFrame.ToList()) action();
-            foreach (var mb in Behaviours.ToList())
+            var behaviours = Behaviours.ToList();
+            foreach (var mb in behaviours)
                 if (mb.running && !mb.started && !mb.destroyed) { mb.started = true; Send(mb, "Start"); }
-            foreach (var mb in Behaviours.ToList())
+            foreach (var mb in behaviours)
                 if (mb.running && mb.started && !mb.destroyed) Send(mb, "Update");
             foreach (var c in Coroutines.ToList())
                 if (c.owner.destroyed) c.done = true; else c.Resume();
