@@ -106,7 +106,7 @@ namespace UnityEngine.Networking
         /// <summary>Takes the body; returns an error text when the handler cannot process it.</summary>
         internal string Receive(byte[] body)
         {
-            bytes = body;
+            bytes = this is DownloadHandlerFile ? null : body; // as in Unity, a file handler gives no data out
             isDone = true;
             return Process(body);
         }

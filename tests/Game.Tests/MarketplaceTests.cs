@@ -114,6 +114,7 @@ namespace Game.Tests
                 toFile.GetMarketPlaceJson(owner, "<List>", new List<HeaderRequest> { new HeaderRequest { Name = "X-API-KEY", Value = "key" } }, MediaUrl + "assets.json", true);
                 Assert.True(Host.RunUntil(() => toFile.DownloadFinished, 10));
                 Assert.Equal(json, File.ReadAllText(toFile.JsonFilePathName + "Downloaded.json"));
+                Assert.Equal("1", toFile.ParseMarketAssetDataIntoNftEntryData().nftEntries.Single().TokenID);
             }
             finally { Directory.SetCurrentDirectory(cwd); }
 
@@ -133,6 +134,7 @@ namespace Game.Tests
                 Host.Frame();
                 System.Threading.Thread.Sleep(5);
             }
+            Assert.True(task.IsCompleted, "the task did not complete within 10 s");
             return task.Result;
         }
 

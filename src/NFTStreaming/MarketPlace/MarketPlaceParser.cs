@@ -128,12 +128,14 @@ namespace NFTStreaming.MarketPlace
             //Message to trigger conversion of Json to "MarketAssets" for ToNftEntry Parsing
             //return labels and links to images for Carousel to display and respond appropriately.
             DownloadFinished = true;
-            // Text is read only when successful is true. Otherwise an empty string goes to
-            // JsonTextDownloaded.
+            // Text is read only when successful is true, from the written file when the body went
+            // to one. Otherwise an empty string goes to JsonTextDownloaded.
             string jsonRetrieved = string.Empty;
             if (successful)
             {
-                jsonRetrieved = aResponse.webRequest.downloadHandler.text;
+                jsonRetrieved = aResponse.webRequest.downloadHandler is DownloadHandlerFile
+                    ? System.IO.File.ReadAllText(JsonFilePathName + "Downloaded.json")
+                    : aResponse.webRequest.downloadHandler.text;
             }
 
             JsonTextDownloaded(jsonRetrieved, responseFormat, successful);
