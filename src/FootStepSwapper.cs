@@ -37,7 +37,7 @@ public class FootStepSwapper : MonoBehaviour
                         // current footsteps stay.
                         if (currentLayer == i.name)
                         {
-                            Tpc.SwapFootSteps(i);
+                            if (Tpc != null) Tpc.SwapFootSteps(i); else GetComponent<ChairsSound>().SwapFootSteps(i);
                         }
                     }
                 }
@@ -52,7 +52,7 @@ public class FootStepSwapper : MonoBehaviour
                                        .GetComponent<SurfaceType>()
                                        .footStepCollection;
                 currentLayer = collection.name;
-                Tpc.SwapFootSteps(collection);
+                if (Tpc != null) Tpc.SwapFootSteps(collection); else GetComponent<ChairsSound>().SwapFootSteps(collection);
             }
         }
     }

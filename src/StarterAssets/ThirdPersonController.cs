@@ -6,6 +6,7 @@ namespace StarterAssets
     /// The player: W/A/S/D move it through its CharacterController, gravity pulls it down until it
     /// is grounded, Space jumps, and mouse X turns it, scaled by CameraLookSensitivity. On the ground
     /// it plays one footstep clip per stride, after letting its FootStepSwapper check the surface.
+    /// While its CharacterController is disabled it only turns.
     /// </summary>
     public class ThirdPersonController : MonoBehaviour
     {
@@ -35,6 +36,7 @@ namespace StarterAssets
         private void Update()
         {
             transform.rotation *= Quaternion.Euler(0, Input.GetAxis("Mouse X") * CameraLookSensitivity, 0);
+            if (!_controller.enabled) return; // no move and no fall speed while the controller is off
 
             var input = new Vector3(Input.GetAxis("Horizontal"), 0, Input.GetAxis("Vertical"));
             var move = transform.TransformDirection(input.normalized) * MoveSpeed;

@@ -252,6 +252,7 @@ namespace UnityEngine
 
         public Transform parent { get => parentField; set => SetParent(value, true); }
         public Transform root => parentField == null ? this : parentField.root;
+        public bool IsChildOf(Transform p) => this == p || (parentField != null && parentField.IsChildOf(p));
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)

@@ -98,19 +98,30 @@ namespace UnityEngine
         internal override Vector3 LocalCenter => center;
         internal override Vector3 LocalSize => new Vector3(radius * 2, Math.Max(height, radius * 2), radius * 2);
 
-        /// <summary>Moves the horizontal part, then the vertical part; a part that would overlap a solid collider is not applied.</summary>
+        /// <summary>
+        /// Moves the horizontal part, then the vertical part; a part that would overlap a solid collider
+        /// (not this object's own or its children's) is not applied, except that a horizontal part climbs
+        /// a ledge no higher than stepOffset when there is room above it.
+        /// </summary>
         public CollisionFlags Move(Vector3 motion)
         {
             var flags = CollisionFlags.None;
             var start = transform.position;
             if (!enabled) return flags;
             isGrounded = false;
+            Collider Blocker(Bounds box) => Physics.Colliders().FirstOrDefault(c => !c.isTrigger && !c.transform.IsChildOf(transform) && c.bounds.Intersects(box));
             foreach (var part in new[] { new Vector3(motion.x, 0, motion.z), new Vector3(0, motion.y, 0) })
             {
                 if (part.sqrMagnitude == 0) continue;
                 var moved = bounds;
                 moved.center += part;
-                var blocker = Physics.Colliders().FirstOrDefault(c => !c.isTrigger && c.gameObject.transform.root != transform.root && c.bounds.Intersects(moved));
+                var blocker = Blocker(moved);
+                if (blocker != null && part.y == 0)
+                {
+                    var rise = blocker.bounds.max.y - moved.min.y + 1e-4f; // to a hair above the ledge
+                    moved.center += Vector3.up * rise;
+                    if (rise <= stepOffset && Blocker(moved) == null) { transform.position += part + Vector3.up * rise; continue; }
+                }
                 if (blocker == null) { transform.position += part; continue; }
                 flags |= part.y < 0 ? CollisionFlags.Below : part.y > 0 ? CollisionFlags.Above : CollisionFlags.Sides;
                 if (part.y < 0) isGrounded = true;

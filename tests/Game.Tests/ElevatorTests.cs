@@ -203,6 +203,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void The_player_rides_the_car_up_standing_on_its_floor()
+        {
+            LoadElevator(0, () =>
+            {
+                var ride = Scenes.Box("Cabin", new Vector3(10, 1, 0), Vector3.one * 2, true, car).With<ElevatorPlayerReparent>();
+                (ride.elevator, ride.myPlayer) = (car.gameObject, eye.transform.root.gameObject);
+                ride.characterStep = eye.GetComponentInParent<CharacterController>();
+                Scenes.Box("CarFloor", new Vector3(10, -0.05f, 0), new Vector3(2, 0.1f, 2), parent: car);
+            });
+            var player = eye.GetComponentInParent<StarterAssets.ThirdPersonController>();
+            player.transform.position = new Vector3(10, 1, 0);
+            player.enabled = true;
+            Host.Run(0.2f);
+
+            elevator.elevLevelRequest = 2;
+            Assert.True(Host.RunUntil(() => car.velocity.y == 0f && car.transform.position.y > 8, 10));
+            Host.Run(0.2f);
+            Assert.Same(car.transform, player.transform.parent);
+            Assert.Equal(car.transform.position.y, player.transform.position.y, 2);
+            NoScriptErrors();
+        }
+
+        [Fact]
         public void Easter_eggs_and_the_siren_answer_only_while_the_car_moves_and_the_lever_and_latch_alternate()
         {
             EasterEggs eggs = null;

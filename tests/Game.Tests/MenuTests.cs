@@ -67,14 +67,17 @@ namespace Game.Tests
             foreach (var (show, hide, flag) in pages) Page(show, hide, flag);
 
             Menu.StartGameMenuHide();
+            pause.ResumeGame();
             Host.Run(0.6f);
             Assert.False(Menu.MainMenuCanvas.enabled || Menu.startCamera.enabled || Menu.heroRenderer.enabled);
             Assert.Equal(-10, Menu.startCamera.Priority);
             Assert.True(Menu.spawningAnimator.GetBool("HeroSpawn") && Menu.spawningSound.isPlaying);
             Host.Run(1.2f);
             Assert.True(Menu.heroRenderer.enabled);
-            Host.Run(0.5f);
-            Assert.True(Menu.hero.enabled);
+            Assert.True(Host.RunUntil(() => Menu.hero.enabled, 0.5f));
+            var height = Menu.hero.transform.position.y;
+            Host.Frame();
+            Assert.InRange(height - Menu.hero.transform.position.y, 0, 15 * Time.deltaTime * Time.deltaTime);
             Assert.Equal(1f, Menu.heroStepsSound.volume);
             Host.Run(1.8f);
             Assert.False(Menu.spawningAnimator.GetBool("HeroSpawn"));

@@ -67,6 +67,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void The_player_walks_onto_a_floor_a_hair_higher()
+        {
+            LoadPlayer(() => Scenes.Box("Deck", new Vector3(0, -0.5f + 7.8e-7f, 2.5f), new Vector3(4, 1, 2)));
+            Host.Press(KeyCode.W);
+            Host.Run(1f);
+            Assert.InRange(hero.transform.position.z, 1.8f, 2.1f);
+        }
+
+        [Fact]
         public void The_sensitivity_slider_sets_mouse_look_and_is_kept_across_runs()
         {
             Slider slider = null;
@@ -235,6 +244,26 @@ namespace Game.Tests
             Assert.True(source.isPlaying);
             Assert.All(played.Zip(played.Skip(1)), pair => Assert.NotSame(pair.First, pair.Second));
             Assert.True(played.Distinct().Count() > 1);
+            NoScriptErrors();
+        }
+
+        [Fact]
+        public void A_moving_chair_on_a_surface_plays_that_surfaces_clips()
+        {
+            ChairsSound chair = null;
+            SurfaceType deck = null;
+            LoadPlayer(() =>
+            {
+                deck = Scenes.Box("Deck", new Vector3(5, 0, 5), new Vector3(4, 1, 4)).With<SurfaceType>();
+                deck.footStepCollection = Steps("Wood");
+                var source = Scenes.Add<AudioSource>("Chair");
+                source.transform.position = new Vector3(5, 1, 5);
+                source.With<FootStepSwapper>();
+                chair = source.With<ChairsSound>();
+            });
+            chair.chairIsMoving = true;
+            Host.Run(0.2f);
+            Assert.Contains(chair.GetComponent<AudioSource>().clip, deck.footStepCollection.footStepSounds);
             NoScriptErrors();
         }
     }
