@@ -36,7 +36,7 @@ namespace Game.Tests
 
             AchievementManager.Instance.achievements.All = new List<Achievement>();
             SaveManager.Instance.savedDataSlots.Clear();
-            SaveManager.Instance.LoadDataIntoGame("Continue");
+            SaveManager.Instance.LoadDataIntoGame("continue");
 
             Assert.True(AchievementManager.Complete(AchievementManager.Index.ALLACHIEVEMENTS));
             Assert.Equal(3, AchievementManager.CurrentStep(AchievementManager.Index.NFTMASTER));
@@ -144,7 +144,7 @@ namespace Game.Tests
             Host.Run(9f);
             Assert.False(popups.celebParticles.GetBool("allAchievements"));
 
-            var saved = JsonUtility.FromJson<SaveData>(File.ReadAllText(Path.Combine(Application.persistentDataPath, "Saves", "Continuebytesave")));
+            var saved = JsonUtility.FromJson<SaveData>(File.ReadAllText(Path.Combine(Application.persistentDataPath, "Saves", "continuebytesave")));
             Assert.All(saved.Achievements.All, a => Assert.True(a.Complete));
             NoScriptErrors();
         }

@@ -4,6 +4,7 @@ using System.Linq;
 using Microsoft.AspNetCore.Builder;
 using Museum;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -48,6 +49,31 @@ namespace Game.Tests
             var name = "NFTEntriesFile" + level + ".json";
             var json = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", name));
             File.WriteAllText(Path.Combine(Application.streamingAssetsPath, name), json.Replace("http://127.0.0.1:8765/", MediaUrl));
+        }
+
+        /// <summary>
+        /// Starts the game as the example does (the boot scene, the shipped gallery served by this
+        /// test's media host) and runs until the start menu is open and the loading scene gone.
+        /// </summary>
+        protected MainMenuController Boot()
+        {
+            ServeMedia();
+            WriteGalleryData();
+            Scenes.Register(MediaUrl);
+            Host.LoadScene(Scenes.Boot);
+            Assert.True(Host.RunUntil(() => Find<MainMenuController>() is MainMenuController m && m.startMenuOpen
+                                            && !SceneManager.GetSceneByName(Scenes.Loader).IsValid(), 30));
+            return Find<MainMenuController>();
+        }
+
+        /// <summary>Boots, then presses the start button (the menu closes, the game resumes) and waits out the spawn.</summary>
+        protected MainMenuController Play()
+        {
+            var menu = Boot();
+            menu.StartGameMenuHide();
+            menu.pauseManager.ResumeGame();
+            Host.Run(3.5f);
+            return menu;
         }
 
         /// <summary>Registers one scene built by the test and loads it.</summary>

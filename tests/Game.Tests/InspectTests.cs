@@ -81,7 +81,7 @@ namespace Game.Tests
             Assert.Equal(1, card.canvasAnimator.GetInteger("thumbnailFormat"));
             Assert.False(Raycast.enabled);
             Assert.True(PauseManager.paused);
-            Assert.Same(art.Images[0].Texture, Display.UIImages.GetKeyRawImagePair(TextureKeys.NFT_IMAGE).RawImage.texture);
+            Assert.Same(art.Images.GetKeyTexturePair(TextureKeys.NFT_IMAGE).Texture, Display.UIImages.GetKeyRawImagePair(TextureKeys.NFT_IMAGE).RawImage.texture);
             Assert.Equal(64, Display.UIImages.GetKeyRawImagePair(TextureKeys.QR_BARCODE).RawImage.texture.width);
             Assert.Equal(("Title A", "About A"), (Display.UIAttributes.GetKeyTextAttribute("-1").Label.text, Display.UIAttributes.GetKeyTextAttribute("0").Info.text));
             Assert.Equal(("http://x/page/A", "http://x/collection"), (Display.URLOpener.URL, Display.URLCollection.text));
@@ -155,22 +155,39 @@ namespace Game.Tests
             Assert.Equal("", Display.UIAttributes.GetKeyTextAttribute("-1").Label.text);
         }
 
-        [Fact]
-        public void Next_and_previous_wrap_within_the_group()
+        /// <summary>Plays the game from the start and clicks the Playground frame with that id, standing 5 m before it.</summary>
+        NFTDisplayController OpenCard(string id)
         {
-            NFTData[] frames = null;
-            LoadRoom(() => frames = new[] { Artwork("G"), Artwork("G:1", x: 2), Artwork("G:2", x: 4) });
-            Group(frames);
+            pause = Play().pauseManager;
+            var frame = Find<NFTStreamManager>().NFTDataList.GetNFTData(id);
+            pause.mainMenu.hero.transform.position = frame.transform.position - new Vector3(0, 0.5f, 5);
+            Host.Frame();
+            Click();
+            return Display;
+        }
 
-            Display.ShowUI(frames[0]);
+        [Fact]
+        public void Next_and_previous_browse_the_playground_group_from_its_card_wrapping()
+        {
+            OpenCard("F3");
+            Host.Run(0.7f);
+            Assert.Equal(MediaUrl + "asset/3", Display.URLOpener.URL);
+
             Display.NextNFT();
-            Assert.Equal("http://x/page/G:1", Display.URLOpener.URL);
             Display.NextNFT();
+            Assert.Equal(MediaUrl + "asset/5", Display.URLOpener.URL);
             Display.NextNFT();
-            Assert.Equal("http://x/page/G", Display.URLOpener.URL);
+            Assert.Equal(MediaUrl + "asset/3", Display.URLOpener.URL);
             Display.PrevNFT();
-            Assert.Equal("http://x/page/G:2", Display.URLOpener.URL);
-            Assert.Equal(2, frames[0].GetComponent<FrameDataGroup>().FrameGroup.CurrentIndex);
+            Assert.Equal(MediaUrl + "asset/5", Display.URLOpener.URL);
+            Display.PrevNFT();
+            Display.PrevNFT();
+            Assert.Equal(MediaUrl + "asset/3", Display.URLOpener.URL);
+
+            Raycast.NFTSpecControllerInstance.CLoseNFTCanvas();
+            Host.Run(1.2f);
+            Assert.False(PauseManager.paused || Raycast.NFTSpecControllerInstance.NFTCanvas.enabled);
+            NoScriptErrors();
         }
 
         static AudioClip Tone(float hertz)
@@ -218,30 +235,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void A_webp_artwork_is_mirrored_on_the_card_and_follows_the_streamer()
+        public void The_playground_webp_artwork_is_mirrored_on_its_card_and_follows_its_streamer()
         {
-            NFTData art = null;
-            LoadRoom(() => art = Artwork("W", "InteractiveGifObject"));
-            art.MediaType = MediaTypes.WEBP;
-            art.Images.Add(new KeyTexturePair(TextureKeys.IMAGE) { Texture = Scenes.Blank() });
-            var streamer = art.gameObject.AddComponent<WebPStreamer>();
-            bool loaded = false;
-            streamer.WebPLoaded += () => loaded = true;
-            Host.Frame();
-            streamer.StartAsyncLoadOfWebP(new NativeArray<byte>(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "media", "anim.webp")), Allocator.Persistent));
-            Assert.True(Host.RunUntil(() => loaded, 5));
-
-            var display = Raycast.NFTGifDisplayControllerInstance;
-            display.ShowUI(art);
+            var display = OpenCard("F4");
             var image = display.UIImages.GetKeyRawImagePair(TextureKeys.IMAGE).RawImage;
             Assert.True(image.transform.localScale.y < 0);
-            streamer.Play();
+            display.nftData.GetComponent<WebPStreamer>().Play(); // as an animation zone around the frame does
             var seen = new HashSet<Texture>();
-            Host.RunUntil(() => seen.Add(image.texture) && seen.Count == 2, 2);
+            Host.RunUntil(() => seen.Add(image.texture) && seen.Count == 2, 0.5f);
             Assert.Equal(2, seen.Count);
-
-            display.ShowUI(art);
-            Assert.True(image.transform.localScale.y < 0);
             NoScriptErrors();
         }
 

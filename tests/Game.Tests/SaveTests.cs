@@ -19,13 +19,12 @@ namespace Game.Tests
         string SavePath(string slot) => Path.Combine(Application.persistentDataPath, "Saves", slot + "bytesave");
 
         /// <summary>Boot managers (no game started), a camera, a saved crate and an object with saved values.</summary>
-        void LoadRoom(Action more = null, string[] slots = null)
+        void LoadRoom(Action more = null)
         {
             Load(() =>
             {
                 more?.Invoke();
                 Scenes.BootObjects().enabled = false;
-                if (slots != null) UnityEngine.Object.FindObjectOfType<SaveManager>().SaveSlots = slots.ToList();
                 Scenes.Add<Camera>("Camera");
                 crate = Scenes.Box("Crate", new Vector3(1, 0, 2), Vector3.one).With<SaveObject>();
                 crate.tag = "Crate";
@@ -67,13 +66,13 @@ namespace Game.Tests
             SetValues();
             UnityEngine.Object.DestroyImmediate(crate.GetComponent<BoxCollider>());
 
-            SaveManager.Instance.Save("Continue");
-            Assert.Equal("Playground", JsonUtility.FromJson<SaveData>(File.ReadAllText(SavePath("Continue"))).Level);
-            SaveManager.Instance.Save("Save1");
-            Assert.False(File.Exists(SavePath("Save1")));
+            SaveManager.Instance.Save("continue");
+            Assert.Equal("Playground", JsonUtility.FromJson<SaveData>(File.ReadAllText(SavePath("continue"))).Level);
+            SaveManager.Instance.Save("Slot 1");
+            Assert.False(File.Exists(SavePath("Slot 1")));
             Host.Frame();
 
-            var bytes = File.ReadAllBytes(SavePath("Save1"));
+            var bytes = File.ReadAllBytes(SavePath("Slot 1"));
             int headerLength = BitConverter.ToUInt16(bytes, 0);
             int jsonLength = JsonUtility.FromJson<FileDataWithImage.Header>(Encoding.Unicode.GetString(bytes, 2, headerLength)).jsonByteSize;
             var saved = JsonUtility.FromJson<SaveData>(Encoding.Unicode.GetString(bytes, 2 + headerLength, jsonLength));
@@ -84,13 +83,13 @@ namespace Game.Tests
 
             Host.Run(1.3f);
             Assert.Equal(720, SaveManager.Instance.savedDataSlots[1].ScreenShot.width);
-            Assert.Equal(File.GetLastWriteTime(SavePath("Save1")).ToString("M/d/yyyy hh:mm:ss tt"), SaveManager.Instance.savedDataSlots[1].TimeStamp);
-            Assert.Equal("Playground", SaveManager.GetLevelToLoad("Save1"));
+            Assert.Equal(File.GetLastWriteTime(SavePath("Slot 1")).ToString("M/d/yyyy hh:mm:ss tt"), SaveManager.Instance.savedDataSlots[1].TimeStamp);
+            Assert.Equal("Playground", SaveManager.GetLevelToLoad("Slot 1"));
 
             Disturb();
             crate.With<BoxCollider>();
             AchievementManager.IncrementStep(AchievementManager.Index.HOPSCOTCH);
-            SaveManager.Instance.LoadDataIntoGame("Save1");
+            SaveManager.Instance.LoadDataIntoGame("Slot 1");
             Host.Frame();
 
             AssertRestored();
@@ -104,7 +103,7 @@ namespace Game.Tests
         {
             LoadRoom();
             SetValues();
-            SaveManager.Instance.Save("Save2");
+            SaveManager.Instance.Save("Slot 2");
             Host.Run(1.3f);
             Host.Reset();
 
@@ -112,11 +111,11 @@ namespace Game.Tests
             Host.Run(0.2f);
 
             var slot = SaveManager.Instance.savedDataSlots[2];
-            Assert.Equal(("Save2", 720, "Playground"), (slot.SlotName, slot.ScreenShot.width, slot.SaveData.Level));
+            Assert.Equal(("Slot 2", 720, "Playground"), (slot.SlotName, slot.ScreenShot.width, slot.SaveData.Level));
             Assert.NotEmpty(slot.TimeStamp);
             Assert.Null(SaveManager.Instance.savedDataSlots[3].SaveData);
             Disturb();
-            SaveManager.Instance.LoadDataIntoGame("Save2");
+            SaveManager.Instance.LoadDataIntoGame("Slot 2");
             AssertRestored();
         }
 
@@ -124,17 +123,17 @@ namespace Game.Tests
         public void A_save_keeps_the_slots_entries_for_objects_no_longer_in_the_scene()
         {
             LoadRoom();
-            SaveManager.Instance.Save("Continue");
+            SaveManager.Instance.Save("continue");
             SaveObject gone = null;
             Host.AddScene("Extra", () => (gone = Scenes.Add<SaveObject>("Gone")).guid = "gone");
             SceneManagement.Load("Extra");
-            SaveManager.Instance.Save("Continue");
+            SaveManager.Instance.Save("continue");
             UnityEngine.Object.DestroyImmediate(gone.gameObject);
             crate.transform.position = new Vector3(5, 0, 5);
 
-            SaveManager.Instance.Save("Continue");
+            SaveManager.Instance.Save("continue");
 
-            var saved = JsonUtility.FromJson<SaveData>(File.ReadAllText(SavePath("Continue")));
+            var saved = JsonUtility.FromJson<SaveData>(File.ReadAllText(SavePath("continue")));
             Assert.Equal(new[] { "crate", "gone" }, saved.SaveObjectsData.Select(o => o.guid));
             Assert.Equal(new Vector3(5, 0, 5), saved.SaveObjectsData[0].ObjectPosition);
         }
@@ -149,20 +148,18 @@ namespace Game.Tests
             Assert.Equal(new Vector3(9, 9, 9), crate.transform.position);
 
             Screen.SetResolution(640, 480, false);
-            SaveManager.Instance.Save("Save3");
+            SaveManager.Instance.Save("Slot 3");
             Host.Run(1.3f);
-            Assert.False(File.Exists(SavePath("Save3")));
+            Assert.False(File.Exists(SavePath("Slot 3")));
             Assert.Null(SaveManager.Instance.savedDataSlots[3].ScreenShot);
             NoScriptErrors();
         }
-
-        static readonly string[] MenuSlots = { "continue", "Slot 1", "Slot 2", "Slot 3", "Slot 4", "Slot 5" };
 
         [Fact]
         public void The_main_menu_saves_and_loads_slots_by_their_labels_and_shows_their_screenshots()
         {
             MainMenuController menu = null;
-            LoadRoom(() => { }, MenuSlots);
+            LoadRoom();
             Host.AddScene("Menu", () => menu = Scenes.PauseAndMenu(Scenes.Player()).mainMenu);
             SceneManagement.Load("Menu");
             SetValues();
@@ -234,7 +231,7 @@ namespace Game.Tests
             AssertRestored();
             GameManager.Instance.ActiveLevel = "Elsewhere";
             Tap(KeyCode.Alpha2);
-            Assert.Equal(("Playground", "Save2"), (GameManager.Instance.RequestedLevelToLoad, GameManager.Instance.RequestedSaveSlotToLoadFrom));
+            Assert.Equal(("Playground", "Slot 2"), (GameManager.Instance.RequestedLevelToLoad, GameManager.Instance.RequestedSaveSlotToLoadFrom));
 
             Tap(KeyCode.M);
             Assert.False(menu.RootObject.activeSelf);

@@ -1,8 +1,6 @@
 using System.Linq;
-using Museum;
 using NFTStreaming;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -12,13 +10,7 @@ namespace Game.Tests
         [Fact]
         public void Boot_loads_the_gallery_behind_the_loading_scene_then_opens_the_start_menu()
         {
-            ServeMedia();
-            WriteGalleryData();
-            Scenes.Register(MediaUrl);
-
-            Host.LoadScene(Scenes.Boot);
-            Assert.True(Host.RunUntil(() => Find<MainMenuController>() is MainMenuController m && m.startMenuOpen
-                                            && !SceneManager.GetSceneByName(Scenes.Loader).IsValid(), 30));
+            Boot();
 
             var frames = Find<NFTStreamManager>().NFTDataList.ToDictionary(n => n.FrameID);
             Assert.Equal(10, frames.Count);
