@@ -25,7 +25,7 @@ namespace UnityEngine
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => $"{name} ({GetType().FullName})";
 
-        public static void Destroy(Object obj, float t = 0f) => Engine.Destroy(obj);
+        public static void Destroy(Object obj) => Engine.Destroy(obj);
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target)
         {
@@ -39,11 +39,10 @@ namespace UnityEngine
                 : Engine.Objects.OfType<T>().ToArray();
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
         {
-            var source = original as GameObject ?? ((Component)(object)original).gameObject;
-            var clone = Engine.Clone(source, parent, worldPositionStays);
+            var source = (GameObject)(object)original;
+            var clone = Engine.Clone(source, parent);
             clone.name = source.name + "(Clone)";
-            if (original is GameObject) return (T)(object)clone;
-            return (T)(object)clone.components[source.components.IndexOf((Component)(object)original)];
+            return (T)(object)clone;
         }
     }
 
@@ -56,18 +55,15 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
 
-        public GameObject() : this("New Game Object") { }
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name)
         {
             this.name = name;
             sceneData = Engine.Building ?? SceneManager.Active;
             Engine.Objects.Add(this);
             transform = new Transform();
             Attach(transform);
-            foreach (var t in components) AddComponent(t);
         }
         public GameObject gameObject => this;
-        public Scene scene => new Scene(transform.root.gameObject.sceneData);
         public bool activeSelf => activeField;
         public bool activeInHierarchy => activeField && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public bool CompareTag(string t) => tag == t;
@@ -105,7 +101,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault(c => c is not Object o || o);
-        public Component GetComponent(Type t) => components.FirstOrDefault(c => t.IsInstanceOfType(c) && c);
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
@@ -127,7 +122,6 @@ namespace UnityEngine
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public bool CompareTag(string t) => gameObject.CompareTag(t);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type t) => gameObject.GetComponent(t);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
@@ -389,7 +383,7 @@ namespace UnityEngine
             o.destroyed = true;
         }
 
-        internal static GameObject Clone(GameObject source, Transform parent, bool worldPositionStays)
+        internal static GameObject Clone(GameObject source, Transform parent)
         {
             var map = new Dictionary<Object, Object>();
             var pairs = new List<(Component from, Component to)>();
@@ -397,7 +391,6 @@ namespace UnityEngine
             {
                 var go = new GameObject(src.name) { tag = src.tag, layer = src.layer, activeField = src.activeField };
                 map[src] = go;
-                if (src.transform is RectTransform) go.AddComponent<RectTransform>();
                 go.transform.CopyFrom(src.transform);
                 go.transform.SetParent(newParent, false);
                 map[src.transform] = go.transform;
@@ -412,18 +405,9 @@ namespace UnityEngine
                 foreach (var child in src.transform.children) Copy(child.gameObject, go.transform);
                 return go;
             }
-            var root = Copy(source, null);
+            var root = Copy(source, null); // parented after the copy: the parent may be the source itself
             foreach (var (from, to) in pairs) Serializer.CopyFields(from, to, map);
-            if (parent != null)
-            {
-                if (worldPositionStays)
-                {
-                    root.transform.SetParent(parent, false);
-                    root.transform.position = source.transform.position;
-                    root.transform.rotation = source.transform.rotation;
-                }
-                else root.transform.SetParent(parent, false);
-            }
+            root.transform.SetParent(parent, false);
             foreach (var (_, to) in pairs) Added(to);
             return root;
         }
@@ -530,19 +514,19 @@ namespace UnityEngine
         }
 
         /// <summary>Runs frames for the given time, or until Application.Quit.</summary>
-        public static void Run(float seconds, float frame = 1f / 60f)
+        public static void Run(float seconds)
         {
-            for (float t = 0; t < seconds && !QuitRequested; t += frame) Frame(frame);
+            for (float t = 0; t < seconds && !QuitRequested; t += 1f / 60f) Frame();
         }
 
         /// <summary>Runs frames until the condition holds or the time passes; returns the condition.</summary>
-        public static bool RunUntil(Func<bool> condition, float seconds, float frame = 1f / 60f)
+        public static bool RunUntil(Func<bool> condition, float seconds)
         {
-            for (float t = 0; ; t += frame)
+            for (float t = 0; ; t += 1f / 60f)
             {
                 if (condition()) return true;
                 if (t >= seconds) return false;
-                Frame(frame);
+                Frame();
             }
         }
 
@@ -583,7 +567,6 @@ namespace UnityEngine.Events
     {
         UnityAction<T0> listeners;
         public void AddListener(UnityAction<T0> call) => listeners += call;
-        public void RemoveListener(UnityAction<T0> call) => listeners -= call;
         public void Invoke(T0 arg0) => listeners?.Invoke(arg0);
     }
 }
@@ -639,9 +622,9 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
+        public static AsyncOperation UnloadSceneAsync(string sceneName)
         {
+            var scene = GetSceneByName(sceneName);
             if (!scene.IsValid()) return null;
             var op = new AsyncOperation();
             Engine.NextFrame.Add(() => { Unload(scene.data); op.Complete(); });

@@ -96,7 +96,6 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
     }
 
     public class Sprite : Object
@@ -224,7 +223,6 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         internal float[] data = new float[0];
-        internal byte[] encoded;
         public int samples { get; private set; }
         public int channels { get; private set; } = 1;
         public int frequency { get; private set; } = 44100;
@@ -238,7 +236,7 @@ namespace UnityEngine
         }
     }
 
-    public enum FFTWindow { Rectangular, Triangle, Hamming, Hanning, Blackman, BlackmanHarris }
+    public enum FFTWindow { Blackman }
 
     /// <summary>Plays nothing audible: the play position advances with the host's unscaled time.</summary>
     public class AudioSource : Behaviour
@@ -290,9 +288,7 @@ namespace UnityEngine
             {
                 int s = start + i;
                 if (s >= clip.samples) break;
-                float w = window == FFTWindow.Blackman
-                    ? 0.42f - 0.5f * MathF.Cos(2 * MathF.PI * i / (n - 1)) + 0.08f * MathF.Cos(4 * MathF.PI * i / (n - 1))
-                    : 1f;
+                float w = 0.42f - 0.5f * MathF.Cos(2 * MathF.PI * i / (n - 1)) + 0.08f * MathF.Cos(4 * MathF.PI * i / (n - 1));
                 block[i] = clip.data[s * clip.channels + Math.Min(channel, clip.channels - 1)] * w;
             }
             for (int k = 0; k < samples.Length; k++)
@@ -344,8 +340,8 @@ namespace UnityEngine
         }
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
-    public enum CursorMode { Auto, ForceSoftware }
+    public enum CursorLockMode { None, Locked }
+    public enum CursorMode { Auto }
     public static class Cursor
     {
         public static CursorLockMode lockState { get; set; }
@@ -476,8 +472,8 @@ namespace UnityEngine.Rendering.Universal
 
 namespace UnityEngine.Video
 {
-    public enum VideoRenderMode { CameraFarPlane, CameraNearPlane, RenderTexture, MaterialOverride, APIOnly }
-    public enum VideoAudioOutputMode { None, AudioSource, Direct, APIOnly }
+    public enum VideoRenderMode { RenderTexture, MaterialOverride }
+    public enum VideoAudioOutputMode { AudioSource, Direct }
 
     /// <summary>Decodes nothing: Prepare finishes on a later frame, Play/Stop flip its state.</summary>
     public class VideoPlayer : Behaviour
@@ -511,6 +507,5 @@ namespace UnityEngine.Video
             isPlaying = false;
             isPrepared = false;
         }
-        public void Pause() => isPlaying = false;
     }
 }

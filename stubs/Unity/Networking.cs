@@ -17,14 +17,12 @@ namespace UnityEngine.Networking
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
 
         public string url { get; set; }
-        public string method { get; set; } = "GET";
         public DownloadHandler downloadHandler { get; set; }
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
         public ulong downloadedBytes { get; private set; }
-        public bool isDone { get; private set; }
 
-        public UnityWebRequest(string url, string method = "GET") { this.url = url; this.method = method; }
+        public UnityWebRequest(string url) => this.url = url;
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri) { downloadHandler = new DownloadHandlerBuffer() };
 
         public void SetRequestHeader(string name, string value)
@@ -64,14 +62,13 @@ namespace UnityEngine.Networking
         {
             result = r;
             error = e;
-            isDone = true;
         }
 
         async Task<(int, byte[], string)> Fetch()
         {
             try
             {
-                using var request = new HttpRequestMessage(new HttpMethod(method), url);
+                using var request = new HttpRequestMessage(HttpMethod.Get, url);
                 foreach (var h in headers) request.Headers.TryAddWithoutValidation(h.Key, h.Value);
                 using var response = await client.SendAsync(request).ConfigureAwait(false);
                 return ((int)response.StatusCode, await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false), null);
@@ -96,22 +93,19 @@ namespace UnityEngine.Networking
         public static UnityWebRequest GetTexture(string uri) => new UnityWebRequest(uri) { downloadHandler = new DownloadHandlerTexture() };
     }
 
-    public class DownloadHandler : IDisposable
+    public class DownloadHandler
     {
         byte[] bytes;
         public byte[] data => bytes;
         public string text => bytes == null ? null : Encoding.UTF8.GetString(bytes);
         public NativeArray<byte>.ReadOnly nativeData => new NativeArray<byte>(bytes ?? new byte[0], Allocator.Temp).AsReadOnly();
-        public bool isDone { get; private set; }
         /// <summary>Takes the body; returns an error text when the handler cannot process it.</summary>
         internal string Receive(byte[] body)
         {
             bytes = this is DownloadHandlerFile ? null : body; // as in Unity, a file handler gives no data out
-            isDone = true;
             return Process(body);
         }
         internal virtual string Process(byte[] body) => null;
-        public void Dispose() { }
     }
 
     public class DownloadHandlerBuffer : DownloadHandler { }
@@ -143,7 +137,7 @@ namespace UnityEngine.Networking
         public static Texture2D GetContent(UnityWebRequest www) => (www.downloadHandler as DownloadHandlerTexture)?.texture;
     }
 
-    /// <summary>WAV PCM is decoded into samples; other audio keeps its encoded bytes.</summary>
+    /// <summary>WAV PCM is decoded into samples; other audio gives a clip with no samples.</summary>
     public class DownloadHandlerAudioClip : DownloadHandler
     {
         readonly string uri;
@@ -151,7 +145,7 @@ namespace UnityEngine.Networking
         public DownloadHandlerAudioClip(string uri, Enum audioType) => this.uri = uri;
         internal override string Process(byte[] body)
         {
-            audioClip = Wav.Decode(body) ?? new AudioClip { encoded = body };
+            audioClip = Wav.Decode(body) ?? new AudioClip();
             audioClip.name = Path.GetFileNameWithoutExtension(new Uri(uri, UriKind.RelativeOrAbsolute).IsAbsoluteUri ? new Uri(uri).AbsolutePath : uri);
             return null;
         }

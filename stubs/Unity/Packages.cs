@@ -76,10 +76,10 @@ namespace TMPro
         }
         public List<OptionData> options = new List<OptionData>();
         public int value;
-        public string captionText { get; private set; } = "";
         public void ClearOptions() { options.Clear(); value = 0; }
         public void AddOptions(List<string> texts) => options.AddRange(texts.Select(t => new OptionData(t)));
-        public void RefreshShownValue() => captionText = value >= 0 && value < options.Count ? options[value].text : "";
+        /// <summary>No caption is drawn here.</summary>
+        public void RefreshShownValue() { }
     }
 
     public abstract class TMP_InputValidator : ScriptableObject
@@ -126,7 +126,7 @@ namespace UnityEngine.InputSystem
 
 namespace Unity.Collections
 {
-    public enum Allocator { Invalid, None, Temp, TempJob, Persistent }
+    public enum Allocator { Temp, Persistent }
 
     /// <summary>Backed by a managed array; copies share it, so Dispose frees it for all.</summary>
     public struct NativeArray<T> : IDisposable where T : struct

@@ -56,7 +56,7 @@ namespace UnityEngine
         }
     }
 
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Impulse }
 
     public class Rigidbody : Component
     {
@@ -65,22 +65,15 @@ namespace UnityEngine
         public Vector3 velocity;
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        /// <summary>An impulse: the velocity changes by force / mass at once.</summary>
+        public void AddForce(Vector3 force, ForceMode mode)
         {
-            if (isKinematic) return;
-            velocity += mode switch
-            {
-                ForceMode.Impulse => force / mass,
-                ForceMode.VelocityChange => force,
-                ForceMode.Acceleration => force * Time.deltaTime,
-                _ => force * Time.deltaTime / mass,
-            };
+            if (!isKinematic) velocity += force / mass;
         }
     }
 
     public class ControllerColliderHit
     {
-        public CharacterController controller { get; internal set; }
         public Collider collider { get; internal set; }
         public Vector3 moveDirection { get; internal set; }
     }
@@ -94,7 +87,6 @@ namespace UnityEngine
         public float height = 2f;
         public float stepOffset = 0.3f;
         public bool isGrounded { get; private set; }
-        public Vector3 velocity { get; private set; }
         internal override Vector3 LocalCenter => center;
         internal override Vector3 LocalSize => new Vector3(radius * 2, Math.Max(height, radius * 2), radius * 2);
 
@@ -106,7 +98,6 @@ namespace UnityEngine
         public CollisionFlags Move(Vector3 motion)
         {
             var flags = CollisionFlags.None;
-            var start = transform.position;
             if (!enabled) return flags;
             isGrounded = false;
             Collider Blocker(Bounds box) => Physics.Colliders().FirstOrDefault(c => !c.isTrigger && !c.transform.IsChildOf(transform) && c.bounds.Intersects(box));
@@ -125,10 +116,9 @@ namespace UnityEngine
                 if (blocker == null) { transform.position += part; continue; }
                 flags |= part.y < 0 ? CollisionFlags.Below : part.y > 0 ? CollisionFlags.Above : CollisionFlags.Sides;
                 if (part.y < 0) isGrounded = true;
-                var hit = new ControllerColliderHit { controller = this, collider = blocker, moveDirection = part.normalized };
+                var hit = new ControllerColliderHit { collider = blocker, moveDirection = part.normalized };
                 foreach (var mb in GetComponents<MonoBehaviour>()) Engine.Send(mb, "OnControllerColliderHit", hit);
             }
-            velocity = Time.deltaTime > 0 ? (transform.position - start) / Time.deltaTime : Vector3.zero;
             return flags;
         }
     }
@@ -172,9 +162,6 @@ namespace UnityEngine
             }
             return hitInfo.collider != null;
         }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-            => Raycast(origin, direction, out _, maxDistance, layerMask);
 
         /// <summary>Where a ray from outside enters a box (slab test); null if it misses or starts inside.</summary>
         static float? Enter(Vector3 o, Vector3 d, Bounds b)
@@ -224,11 +211,10 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Insert, Home, End,
-        LeftShift = 304, Mouse0 = 323, Mouse1, Mouse2,
+        None, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5,
+        A = 97, C = 99, D = 100, L = 108, M = 109, N = 110, S = 115, T = 116, W = 119,
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Home = 278, Mouse0 = 323,
     }
 
     public static class Input
