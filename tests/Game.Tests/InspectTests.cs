@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Museum;
 using NFTStreaming;
 using SavingSystem;
-using Unity.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
