@@ -146,12 +146,12 @@ namespace SavingSystem
                 //wait for the level to fully load and for save to overwrite any start computer on conditions.
                 Debug.Log(
                     "NftStreamManager Not found, just waiting for newly loaded scene item's Awake() and Start() functions be called.");
-                // After the wait the manager is assumed to exist; if it is still absent the next
-                // line throws. In this path the save is loaded at once rather than after downloads
-                // finish.
+                // A level without a manager gets no download callback. In this path the save is
+                // loaded at once rather than after downloads finish.
                 yield return new WaitForSecondsRealtime(2.0f);
                 nftStreamManagerInstance = FindObjectOfType<NFTStreamManager>();
-                nftStreamManagerInstance.NFTsFinishedDownloading += NftStreamManager_ImagesFinishedDownloading;
+                if (nftStreamManagerInstance != null)
+                    nftStreamManagerInstance.NFTsFinishedDownloading += NftStreamManager_ImagesFinishedDownloading;
                 if (Instance.newGame != true)
                 {
                     SaveManager.Instance.LoadDataIntoGame(Instance.RequestedSaveSlotToLoadFrom);
@@ -164,13 +164,14 @@ namespace SavingSystem
 
         /// <summary>
         /// Restoring from the slot waits for artwork so loaded state is not overwritten by images
-        /// arriving later. The newGame flag is reset only here.
+        /// arriving later; a slot already loaded after the wait is not loaded again. The newGame
+        /// flag is reset only here.
         /// </summary>
         static void NftStreamManager_ImagesFinishedDownloading()
         {
             var nftStreamMan = FindObjectOfType<NFTStreamManager>();
             nftStreamMan.NFTsFinishedDownloading -= NftStreamManager_ImagesFinishedDownloading;
-            if (Instance.newGame != true)
+            if (Instance.newGame != true && Instance.RequestedSaveSlotToLoadFrom != "")
             {
                 SaveManager.Instance.LoadDataIntoGame(Instance.RequestedSaveSlotToLoadFrom);
                 Instance.RequestedSaveSlotToLoadFrom = "";

@@ -186,8 +186,9 @@ namespace SavingSystem
         }
 
         /// <summary>
-        /// Data is stored in the cached slot before any write, so a later load in this session sees
-        /// it even if the screenshot never arrives.
+        /// A copy of the data is stored in the cached slot before any write, so a later load in this
+        /// session sees it even if the screenshot never arrives, and play after the save does not
+        /// change it.
         /// </summary>
         public void Save(string slotName)
         {
@@ -203,7 +204,7 @@ namespace SavingSystem
             var slotIndex = GetValidSlotIndex(slotName);
 
             var saveDataJSON = GetSaveDataJSON(out SaveData saveData, slotIndex);
-            savedDataSlots[slotIndex].SaveData = saveData;
+            savedDataSlots[slotIndex].SaveData = JsonUtility.FromJson<SaveData>(saveDataJSON);
 
 
             // Nothing above this line saving ----------------------------------------------
@@ -297,6 +298,9 @@ namespace SavingSystem
             {
                 return;
             }
+
+            // A copy is applied, so play after the load does not change the cached slot.
+            saveData = JsonUtility.FromJson<SaveData>(JsonUtility.ToJson(saveData));
 
             // Achievements are applied before objects and values; scene objects whose guid is not
             // in the save are left as they are.

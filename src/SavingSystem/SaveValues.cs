@@ -97,15 +97,14 @@ namespace SavingSystem
                     VariableFieldValue fieldValue = savedVariable.variables.FirstOrDefault(variable => variable.FIELDNAME == fieldName);
 
                     if (fieldValue != null) {
-                        // A null field value throws here when ToString is called.
-                        fieldValue.VALUE = fields[i].GetValue(script).ToString();
+                        fieldValue.VALUE = fields[i].GetValue(script)?.ToString();
                         fieldValue.FIELDNAME = fieldName;
                     }
                     else
                     {
                         savedVariable.variables.Add(new VariableFieldValue
                         {
-                            VALUE = fields[i].GetValue(script).ToString(),
+                            VALUE = fields[i].GetValue(script)?.ToString(),
                             FIELDNAME = fieldName
                         });
                         fieldValue = savedVariable.variables.Last();

@@ -98,6 +98,60 @@ namespace Game.Tests
             NoScriptErrors();
         }
 
+        class Notice : MonoBehaviour { [SaveVariable] string text; }
+
+        [Fact]
+        public void A_slot_loads_what_was_saved_into_it_not_what_was_played_since()
+        {
+            LoadRoom();
+            values.With<Notice>();
+            SetValues();
+            SaveManager.Instance.Save("continue");
+            Disturb();
+            SaveManager.Instance.Save("Slot 1");
+            SaveManager.Instance.LoadDataIntoGame("continue");
+            AssertRestored();
+
+            Disturb();
+            SaveManager.Instance.Save("Slot 1");
+            SaveManager.Instance.LoadDataIntoGame("continue");
+            AssertRestored();
+        }
+
+        [Fact]
+        public void A_level_loaded_from_a_slot_gets_the_save_once_whether_its_gallery_is_there_or_comes_late()
+        {
+            LoadRoom();
+            SetValues();
+            SaveManager.Instance.Save("continue");
+            Disturb();
+            bool started = false, finished = false;
+            GameManager.Instance.nftDownloadStarted += () => started = true;
+            GameManager.Instance.nftDownloadFinished += () => finished = true;
+            Host.AddScene("Hall", () => Scenes.Add<Transform>("Hall"));
+            GameManager.LoadLevel("Hall", "continue");
+            Host.Run(2.5f);
+            Assert.True(started);
+            AssertRestored();
+            NoScriptErrors();
+
+            ServeMedia();
+            WriteGalleryData();
+            Disturb();
+            Host.AddScene("Gallery", () => Scenes.Add<Transform>("Entrance"));
+            GameManager.LoadLevel("Gallery", "continue");
+            Assert.True(Host.RunUntil(() => GameManager.Instance.RequestedLevelToLoad == "", 1));
+            Host.Run(1.98f);
+            var gallery = Scenes.Gallery(Scenes.GalleryFrames);
+            gallery.MaxNumOfNftDownloadAtOnce = 1;
+            Assert.True(Host.RunUntil(() => GameManager.nftStreamManagerInstance == gallery, 1));
+            Assert.True(gallery.LoadingInProgress);
+            AssertRestored();
+            Assert.True(Host.RunUntil(() => finished, 10));
+            Assert.DoesNotContain(SaveManager.Instance.savedDataSlots, slot => slot.SlotName == "");
+            NoScriptErrors();
+        }
+
         [Fact]
         public void Slots_on_disk_are_loaded_at_start()
         {
