@@ -57,12 +57,12 @@ namespace NFTStreaming
             try
             {
                 // Uses the MeshRenderer found on this GameObject, not the meshRenderer field; any
-                // exception here is caught and ignored.
+                // exception here is caught and logged.
                 GetComponent<MeshRenderer>().material.mainTexture = texture;
             }
-            catch
+            catch (System.Exception e)
             {
-
+                Debug.LogError("[WebP] texture not set: " + e.Message);
             }
         }
 
@@ -97,7 +97,7 @@ namespace NFTStreaming
                     // time until the request is done.
                     if (op.isDone && !processed)
                     {
-                        DataArray = request.downloadHandler.data;
+                        DataArray = request.result == UnityWebRequest.Result.Success ? request.downloadHandler.data : null;
 
                         processed = true;
 
@@ -111,8 +111,7 @@ namespace NFTStreaming
             }
             else
             {
-                // A read error is only logged; decoding below still runs on whatever DataArray
-                // holds.
+                // A read error is logged, and decoding below is skipped when nothing was read.
                 try
                 {
                     DataArray = System.IO.File.ReadAllBytes(URL);
@@ -122,6 +121,11 @@ namespace NFTStreaming
                     Debug.LogError("[WebP] load error: " + e.Message);
 
                 }
+            }
+            if (DataArray == null)
+            {
+                Debug.LogError("[WebP] Nothing loaded from: " + URL);
+                yield break;
             }
             var taskDecode = WebP.Experiment.Animation.WebPDecoderWrapper.Decode(DataArray);
 
@@ -197,7 +201,7 @@ namespace NFTStreaming
                         {
                             if (op.isDone && !processed)
                             {
-                                DataArray = request.downloadHandler.data;
+                                DataArray = request.result == UnityWebRequest.Result.Success ? request.downloadHandler.data : null;
                                 processed = true;
                             }
                             yield return null;
@@ -219,6 +223,13 @@ namespace NFTStreaming
 
                         }
                     }
+
+            // A failed download or read leaves nothing to convert.
+            if (DataArray == null)
+            {
+                Debug.LogError("[WebP] Nothing loaded from: " + URL);
+                yield break;
+            }
 
             // Converts the whole file into textures before playback begins.
             var tempList = WebPCustomTexture2DExt.LoadTexture2DFromWebP(DataArray);

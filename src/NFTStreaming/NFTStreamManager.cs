@@ -721,9 +721,9 @@ namespace NFTStreaming
 
                     if (MediaType != MediaTypes.UNKNOWN)
                     {
-                        // This copies the downloaded bytes into a Persistent NativeArray owned by
-                        // nftData. CleanUpArrayData disposes it. The request's own buffer is not
-                        // kept.
+                        // This copies the downloaded bytes into a Persistent NativeArray, owned by
+                        // nftData for a GIF or WebP until CleanUpArrayData disposes it, and
+                        // released at once for other types. The request's own buffer is not kept.
                         ParseDownloadedDataArray(nftData, new NativeArray<byte>(aResponse.webRequest.downloadHandler.nativeData.ToArray(), Allocator.Persistent));
 
                         // dataArray stays empty when ParseDownloadedDataArray did not handle the
@@ -818,8 +818,9 @@ namespace NFTStreaming
                 return true;
             }
 
-            // An audio type is only flagged as a data array. No bytes are stored, and the clip is
-            // set in CreateAudioNFTData.
+            // Other types keep no bytes, so the copy is released here. An audio type is only
+            // flagged as a data array, and the clip is set in CreateAudioNFTData.
+            nativeData.Dispose();
             if (nftData.IsAudioMediaType())
             {
                 nftData.IsDataArray = true;

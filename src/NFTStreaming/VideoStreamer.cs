@@ -57,10 +57,9 @@ namespace NFTStreaming {
             return textureToDisplay;
         }
         public Texture2D ToTexture2D(RenderTexture rTex) {
-            // The result is always 240x240, while ReadPixels copies a rectangle the size of the
-            // render texture, so larger sources are clipped; the pixels come from the currently
+            // The result takes the render texture's size; the pixels come from the currently
             // active render target.
-            Texture2D tex = new Texture2D(240, 240, TextureFormat.RGB24, false);
+            Texture2D tex = new Texture2D(rTex.width, rTex.height, TextureFormat.RGB24, false);
             tex.ReadPixels(new Rect(0, 0, rTex.width, rTex.height), 0, 0);
             tex.Apply();
             return tex;
@@ -85,12 +84,17 @@ namespace NFTStreaming {
                     InitDisplay(nftData);
 
                     editorIsPreparing = true;
-                    // prepare and play
-                    videoPlayer.prepareCompleted += (VideoPlayer videoPlayer) => {
+                    // prepare and play; the handler removes itself, and runs at once when the
+                    // player is already prepared
+                    VideoPlayer.EventHandler prepared = null;
+                    prepared = (VideoPlayer videoPlayer) => {
+                        videoPlayer.prepareCompleted -= prepared;
                         videoPlayer.Play();
                         nftData.IsDataArray = true;
                         editorIsPreparing = false;
                     };
+                    videoPlayer.prepareCompleted += prepared;
+                    if (videoPlayer.isPrepared) prepared(videoPlayer);
                 }
             }
         }

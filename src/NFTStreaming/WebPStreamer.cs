@@ -81,9 +81,9 @@ namespace NFTStreaming {
             else {
                 WebPRenderer = WebPExtensions.LoadTexturesCompressed(nativeArrayCache, false);
                 // The compressed path produces vertically flipped frames, so the object is
-                // mirrored on Y to undo it. The flip persists on the transform even if a later
-                // load uses the async path.
-                transform.localScale = new Vector3(1, -1, 1);
+                // mirrored on Y to undo it, keeping its size. The flip persists on the transform
+                // even if a later load uses the async path.
+                transform.localScale = new Vector3(transform.localScale.x, -Mathf.Abs(transform.localScale.y), transform.localScale.z);
             }
 
 

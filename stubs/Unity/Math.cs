@@ -146,6 +146,7 @@ namespace UnityEngine
         public static float Log10(float f) => MathF.Log10(f);
         public static float Sqrt(float f) => MathF.Sqrt(f);
         public static float Max(float a, float b) => Math.Max(a, b);
+        public static float Abs(float f) => MathF.Abs(f);
         public static int RoundToInt(float f) => (int)MathF.Round(f, MidpointRounding.ToEven);
         public static bool Approximately(float a, float b) =>
             MathF.Abs(b - a) < MathF.Max(1e-6f * MathF.Max(MathF.Abs(a), MathF.Abs(b)), Epsilon * 8);

@@ -163,6 +163,7 @@ namespace Game.Tests
             Load(() =>
             {
                 gallery = Scenes.Gallery(frames, "Test");
+                gallery.NFTDataList[2].transform.localScale = new Vector3(2, 1, 1);
                 var picture = gallery.NFTDataList[0];
                 var placeholder = Sprite.Create(Scenes.Blank(), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f), 100);
                 picture.gameObject.AddComponent<SpriteRenderer>().sprite = placeholder;
@@ -196,6 +197,7 @@ namespace Game.Tests
             Assert.Null(gifStreamer.playCoroutine);
 
             Assert.Equal(MediaTypes.WEBP, Frame(gallery, "W").MediaType);
+            Assert.Equal(new Vector3(2, -1, 1), Frame(gallery, "W").transform.localScale);
             Assert.NotNull(Frame(gallery, "W").GetComponent<MeshRenderer>().sharedMaterial.mainTexture);
             Assert.Equal(800, Frame(gallery, "S").GetComponent<AudioSource>().clip.samples);
             var video = Frame(gallery, "V").GetComponent<VideoPlayer>();
@@ -208,6 +210,25 @@ namespace Game.Tests
             Assert.Null(gif.GetComponent<GifStreamer>());
             Assert.Equal((false, MediaTypes.TEXTURE), (gif.dataArray.IsCreated, gif.MediaType));
             NoScriptErrors();
+        }
+
+        [Fact]
+        public void Editor_play_starts_a_prepared_video_at_once_and_a_stopped_one_once_prepared()
+        {
+            NFTData frame = null;
+            Load(() => frame = Scenes.Frame("V", "Wide", "Test", Vector3.zero));
+            frame.URLAnimation = "clip.mp4";
+            var streamer = frame.gameObject.AddComponent<VideoStreamer>();
+            streamer.InitDisplay(frame);
+            Host.Frame();
+            Assert.True(streamer.videoPlayer.isPrepared);
+
+            streamer.PlayOnGUIEditor();
+            Assert.True(streamer.videoPlayer.isPlaying);
+            streamer.videoPlayer.Stop();
+            streamer.PlayOnGUIEditor();
+            Host.Frame();
+            Assert.True(streamer.videoPlayer.isPlaying);
         }
 
         [Fact]

@@ -30,6 +30,7 @@ namespace Game.Tests
 
             parser.GetMarketPlaceJson(Owner(), "<List>", new List<HeaderRequest>(), MediaUrl + "assets.json", false);
             Assert.True(Host.RunUntil(() => parser.DownloadFinished, 10));
+            Assert.True(parser.DownloadSuccessful);
             var entry = parser.ParseMarketAssetDataIntoNftEntryData().nftEntries.Single();
 
             Assert.Equal("page2", parser.RequestCursorValueForNextNFTs());
@@ -101,6 +102,7 @@ namespace Game.Tests
             var mintable = new MintableParser(Market());
             mintable.JsonTextDownloaded("{\"assets\":[{\"_id\":\"m1\",\"_source\":{\"data\":{\"title\":\"Mint\",\"token_id\":\"7\"}}}]}", "<List>", true);
             Assert.Equal(("m1", "Mint"), (mintable.MarketAssets.Single()._id, mintable.MarketAssets[0]._source.data.title));
+            Assert.True(mintable.DownloadSuccessful);
             var port = new NFTPortParser(Market());
             port.JsonTextDownloaded("{}", "<Asset>", true);
             Assert.Single(port.MarketAssets);
@@ -159,9 +161,11 @@ namespace Game.Tests
         {
             ServeMedia();
             WebPImporterCoroutinePlayer importer = null;
-            WebPCoroutinePlayer player = null;
+            WebPCoroutinePlayer player = null, missing = null;
             Load(() =>
             {
+                missing = Scenes.Add<MeshRenderer>("Missing").With<WebPCoroutinePlayer>();
+                missing.URL = MediaUrl + "missing.webp";
                 importer = Scenes.Add<MeshRenderer>("Importer").With<WebPImporterCoroutinePlayer>();
                 importer.URL = MediaUrl + "anim.webp";
                 player = Scenes.Add<MeshRenderer>("Player").With<WebPCoroutinePlayer>();
@@ -173,6 +177,7 @@ namespace Game.Tests
             Assert.True(player.wepPRenderer.IsPlaying);
             Assert.Equal(2, player.wepPRenderer.totalFrame);
             Assert.NotNull(player.GetComponent<MeshRenderer>().material.mainTexture);
+            Assert.Null(missing.wepPRenderer);
             NoScriptErrors();
         }
     }

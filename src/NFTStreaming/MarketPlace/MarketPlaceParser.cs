@@ -215,8 +215,8 @@ namespace NFTStreaming.MarketPlace
                                    "' has unrecognized field identifier: '" + path.Value + "'");
                 }
 
-                // Empty values are skipped so the URL gets no "//" segment.
-                if (pathFieldId == string.Empty)
+                // Empty or missing values are skipped so the URL gets no "//" segment.
+                if (string.IsNullOrEmpty(pathFieldId))
                 {
                     Debug.LogWarning("Path Param:'" + path.Name +
                                      "' has an empty field value, ignoring this path param entry");

@@ -36,7 +36,7 @@ namespace NFTStreaming.MarketPlace.Mintable
             }
 
             Debug.Log("Converted Json Text to Market Assets, for a response format of: " + responseFormat);
-            DownloadSuccessful = false;
+            DownloadSuccessful = successful;
         }
     }
 }

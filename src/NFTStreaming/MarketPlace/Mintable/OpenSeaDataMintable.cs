@@ -35,7 +35,7 @@ namespace NFTStreaming.MarketPlace.Mintable
         public double auction_finish;
         public double startingPrice;
         public string title;
-        public DateTime createdAt;
+        public string createdAt;
         public string apiURL;
         public string sellers_address;
         public string token_id;

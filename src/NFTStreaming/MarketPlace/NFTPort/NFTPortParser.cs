@@ -37,7 +37,7 @@ namespace NFTStreaming.MarketPlace.NFTPort
             }
 
             Debug.Log("Converted Json Text to Market Assets, for a response format of: " + responseFormat);
-            DownloadSuccessful = false;
+            DownloadSuccessful = successful;
         }
     }
 }

@@ -169,7 +169,7 @@ namespace NFTStreaming.MarketPlace.OpenSea
             }
 
             Debug.Log("Converted Json Text to Market Assets, for a response format of: " + responseFormat);
-            DownloadSuccessful = false;
+            DownloadSuccessful = successful;
         }
 
         public override string RequestCursorValueForNextNFTs()
