@@ -100,7 +100,7 @@ public class AchievementsController : MonoBehaviour
     }
     /// <summary>
     /// Time is added only while the timer runs. At 20 seconds, one MOVIEWATCHER step is reported
-    /// and counting stops. The count is set back to zero only by TimerSoundStop.
+    /// and counting stops with the count back at zero.
     /// </summary>
     void Update() 
     {
@@ -289,5 +289,6 @@ public class AchievementsController : MonoBehaviour
     void StopTimer()
     {
        timerStarted = false;
+       movieWatcherCount = 0f;
     }
 }

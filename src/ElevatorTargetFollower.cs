@@ -31,8 +31,9 @@ public class ElevatorTargetFollower : MonoBehaviour
             velocity = new Vector3(0,0,0);
             return;
         }
-        // SmoothDamp eases every axis toward the target over roughly smoothTime seconds.
-        this.transform.position = Vector3.SmoothDamp(this.transform.position, targetPos.position, ref velocity, smoothTime, speed * Time.deltaTime); 
+        // SmoothDamp eases every axis toward the target over roughly smoothTime seconds, at no
+        // more than speed units a second.
+        this.transform.position = Vector3.SmoothDamp(this.transform.position, targetPos.position, ref velocity, smoothTime, speed);
     }
     
 }

@@ -53,19 +53,18 @@ public class ElevatorUpAndDown : MonoBehaviour
 
     private void UpdateLevelStatus()
     {
-        // Ground uses an approximate comparison, but levels two and three need exact equality with
-        // Level2Y and Level3Y.
+        // Each floor uses an approximate comparison with its height.
         if (Mathf.Approximately(TargetPos.position.y, elevFollower.GroundY))
         {
             currentLevel = 0;
             currentLocationLevel = 0;
         }
-        else if (TargetPos.position.y == elevFollower.Level2Y)
+        else if (Mathf.Approximately(TargetPos.position.y, elevFollower.Level2Y))
         {
             currentLevel = 1;
             currentLocationLevel = 1;
         }
-        else if (TargetPos.position.y == elevFollower.Level3Y)
+        else if (Mathf.Approximately(TargetPos.position.y, elevFollower.Level3Y))
         {
             currentLevel = 2;
             currentLocationLevel = 2;

@@ -65,9 +65,10 @@ public class EnterSkyViewerOnHit : MonoBehaviour
         
         yield return  new WaitForSecondsRealtime(timer);
         // The canvas hides and the collider returns only after timer seconds of the closing
-        // animation.
+        // animation; the next click then opens the viewer again.
         skyViewerCanvas.enabled = false;
         coll.enabled = true;
+        Clicking = false;
     }
 
     public void SkyViewerInactive()

@@ -288,7 +288,8 @@ public class MainMenuController : MonoBehaviour
         startMenuOpen = false;
     }
     /// <summary>
-    /// Skips the spawn animation; after a load the hero is shown and enabled right away.
+    /// Skips the spawn animation; after a load the hero is shown and enabled right away, and the
+    /// menu closes as StartGameMenuHide closes it.
     /// </summary>
     IEnumerator LoadedGameStartMenuHide()
     {
@@ -300,6 +301,10 @@ public class MainMenuController : MonoBehaviour
         music.Stop();
 
         yield return new WaitForSecondsRealtime(0.5f);
+        MainMenuCanvas.enabled = false;
+        mainMenu = false;
+        Settings=false;
+        startMenuOpen = false;
         startCamera.Priority=-10;
         startCamera.enabled=false;
         heroRenderer.enabled=true;

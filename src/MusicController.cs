@@ -88,9 +88,8 @@ public class MusicController : MonoBehaviour
         
         float targetValue = Mathf.Clamp(targetVolume, minVolume, maxVolume);
         
-        // Ends only when volume reaches 0; once timer passes duration the volume stays at the
-        // target, so a minVolume above 0 keeps the loop running.
-        while (source.volume > 0)
+        // Ends once timer passes duration, with the volume at the target.
+        while (timer < duration)
         {
             timer += Time.deltaTime;
             

@@ -18,6 +18,9 @@ public class NFTDisplayController : MonoBehaviour
     public List<KeyTextAttribute> UIAttributes;
     public NFTData nftData;
     public string defaultUrl = "https://opensea.io/collection/example-collection";
+    // The WebP streamer whose frames the image shows, and the handler it was given.
+    WebPStreamer webPStreamerShown;
+    Action<Texture2D> showWebPFrame;
     #endregion
 
     #region NFTController Logic
@@ -105,9 +108,10 @@ public class NFTDisplayController : MonoBehaviour
                 // ClearPreviousFrameInfo flips a negative Y back, so both must change together.
                 uiImage.RawImage.transform.localScale = new Vector3(localScale.x, -localScale.y, localScale.z);
             }
-            // Each call adds another handler to the streamer and none is removed here, so showing
-            // the same data twice leaves two handlers writing this RawImage.
-            streamer.OnRenderer += (textureUpdate) => { uiImage.RawImage.texture = textureUpdate; };
+            // ClearPreviousFrameInfo removes this handler before the next item is shown.
+            showWebPFrame = (textureUpdate) => { uiImage.RawImage.texture = textureUpdate; };
+            webPStreamerShown = streamer;
+            streamer.OnRenderer += showWebPFrame;
             return;
         }
 
@@ -126,6 +130,10 @@ public class NFTDisplayController : MonoBehaviour
     #region Helper
     private void ClearPreviousFrameInfo()
     {
+        if (webPStreamerShown != null)
+        {
+            webPStreamerShown.OnRenderer -= showWebPFrame;
+        }
         // The media component on this display is cleaned up and destroyed so its streaming stops
         // before new data is shown.
         if (GetComponent<DataArrayBasedMedia>())

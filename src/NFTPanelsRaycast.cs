@@ -190,6 +190,11 @@ public class NFTPanelsRaycast : MonoBehaviour
                     }
                 }
             }
+            else if (isCrosshairActive)
+            {
+                CrosshairChange(false);
+                doOnce = false;
+            }
 
         }
         else if (isCrosshairActive)

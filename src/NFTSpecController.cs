@@ -138,7 +138,10 @@ public class NFTSpecController : MonoBehaviour
         // After NextNFT or PrevNFT, nftData points at the new item, so the AudioSource is fetched
         // again.
         midDef.NextNFT();
-        midDef.nftData.GetComponent<AudioSource>().Play();
+        if (midDef.nftData.GetComponent<AudioSource>() != null)
+        {
+            midDef.nftData.GetComponent<AudioSource>().Play();
+        }
         audioVisualizer.audioSource = midDef.nftData.GetComponent<AudioSource>();
     }
 
@@ -151,7 +154,10 @@ public class NFTSpecController : MonoBehaviour
         }
 
         midDef.PrevNFT();
-        midDef.nftData.GetComponent<AudioSource>().Play();
+        if (midDef.nftData.GetComponent<AudioSource>() != null)
+        {
+            midDef.nftData.GetComponent<AudioSource>().Play();
+        }
         audioVisualizer.audioSource = midDef.nftData.GetComponent<AudioSource>();
     }
 

@@ -90,6 +90,11 @@ public class ObjectRaycast : MonoBehaviour
                     }
                 }
             }
+            else if (isCrosshairActive)
+            {
+                CrosshairChange(false);
+                doOnce = false;
+            }
         }
         else if (isCrosshairActive)
         {

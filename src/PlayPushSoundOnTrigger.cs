@@ -23,8 +23,8 @@ public class PlayPushSoundOnTrigger : MonoBehaviour
 
     void Update()
     {
-        // This runs each frame while the flag is set, so the clip restarts every frame.
-        if (playerIsInBoundaries)
+        // While the flag is set, a new clip starts each time the last one has finished.
+        if (playerIsInBoundaries && !sound.isPlaying)
         {
              PlayChairAudio();
         }

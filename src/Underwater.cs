@@ -31,6 +31,8 @@ public class Underwater : MonoBehaviour
 
     public bool marshBool;
 
+    Coroutine wetAndDry;
+
     void Start()
     {
         playerUnderwater = false;
@@ -105,6 +107,8 @@ public class Underwater : MonoBehaviour
         {
             enteringWater.Play();
             playerUnderwater = true;
+            // A drying skin from an earlier exit waits for the next exit's timer.
+            if (wetAndDry != null) StopCoroutine(wetAndDry);
             // The marsh sound stops 0.15 seconds after entering the water and restarts the same
             // delay after leaving.
             StartCoroutine(StopMarshSound());
@@ -118,7 +122,7 @@ public class Underwater : MonoBehaviour
             exitingWater.Play();
             playerUnderwater = false;
             StartCoroutine(PlayMarshSound());
-            StartCoroutine(WetAndDry());
+            wetAndDry = StartCoroutine(WetAndDry());
         }
     }
 }

@@ -20,8 +20,10 @@ namespace StarterAssets
 
         private void Start()
         {
-            // The current slider value is the default used when no saved key exists.
+            // The current slider value is the default used when no saved key exists. The player
+            // gets the value even when it leaves the slider unchanged and no change event fires.
             _slider.value = PlayerPrefs.GetFloat(_sensitivityParameter, _slider.value);
+            SetSensitivity(_slider.value);
         }
 
         private void OnDisable()

@@ -134,6 +134,7 @@ namespace Game.Tests
             Assert.False(AchievementManager.Complete(AchievementManager.Index.MOVIEWATCHER));
             Host.Run(1.1f);
             Assert.True(AchievementManager.Complete(AchievementManager.Index.ALLACHIEVEMENTS));
+            Assert.Equal(0f, popups.movieWatcherCount);
             Host.Run(3.1f);
             Assert.True(popups.allAchievementsSound.isPlaying);
             Assert.True(popups.celebParticles.GetBool("allAchievements"));

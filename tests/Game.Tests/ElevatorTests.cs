@@ -42,14 +42,15 @@ namespace Game.Tests
                 var floors = new[] { 1f, 4.15f, 8.3f };
                 car = Scenes.Add<ElevatorTargetFollower>("Car");
                 car.transform.position = new Vector3(10, floors[floor], 0);
-                (car.smoothTime, car.speed, car.GroundY) = (0.3f, 600, 1);
+                (car.smoothTime, car.speed, car.GroundY) = (0.3f, 10, 1);
                 elevator = Scenes.Add<ElevatorUpAndDown>("Elevator");
                 (elevator.elevFollower, elevator.elevLevelRequest) = (car, floor);
                 elevator.elevatorBoxAnimator = Scenes.Add<Animator>("ElevatorBox", elevator);
                 elevator.TargetPos = car.targetPos = Scenes.Add<Transform>("TargetPos");
                 elevator.TargetPos.position = car.transform.position;
                 var animation = elevator.With<ElevatorAnimation>();
-                (animation.elevator, animation.floors) = (elevator, floors);
+                // The clip's key for the top floor sits a float step off its height, as a curve's keys do.
+                (animation.elevator, animation.floors) = (elevator, new[] { 1f, 4.15f, BitConverter.Int32BitsToSingle(BitConverter.SingleToInt32Bits(8.3f) + 1) });
                 var lights = Scenes.Add<ElevatorLights>("Lights");
                 (lights.ElevatorBoxAnimator, lights.ElevatorFollower) = (elevator.elevatorBoxAnimator, car);
                 more();

@@ -199,9 +199,10 @@ namespace Game.Tests
         public void A_music_card_pauses_the_area_music_plays_the_track_and_drives_the_visualizer()
         {
             NFTData[] songs = null;
-            LoadRoom(() => songs = new[] { Artwork("M", "InteractiveMusicObject"), Artwork("M:1", "InteractiveMusicObject", 5) });
+            NFTData picture = null;
+            LoadRoom(() => (songs, picture) = (new[] { Artwork("M", "InteractiveMusicObject"), Artwork("M:1", "InteractiveMusicObject", 5) }, Artwork("M:2", "InteractiveMusicObject", 10)));
             foreach (var song in songs) song.gameObject.AddComponent<AudioSource>().clip = Tone(125);
-            Group(songs);
+            Group(songs[0], songs[1], picture);
             Host.Frame();
             var card = Raycast.NFTMusicSpecControllerInstance;
             AudioSource Track(int i) => songs[i].GetComponent<AudioSource>();
@@ -223,6 +224,15 @@ namespace Game.Tests
             Assert.Equal((false, true), (Track(0).isPlaying, Track(1).isPlaying));
             card.Previous();
             Assert.Equal((true, false), (Track(0).isPlaying, Track(1).isPlaying));
+            card.Previous();
+            Assert.False(Track(0).isPlaying);
+            Assert.Null(card.audioVisualizer.audioSource);
+            card.Previous();
+            card.Next();
+            Assert.False(Track(1).isPlaying);
+            Assert.Null(card.audioVisualizer.audioSource);
+            card.Next();
+            Assert.True(Track(0).isPlaying);
 
             card.CLoseNFTCanvas();
             Host.Run(1.2f);
@@ -242,6 +252,11 @@ namespace Game.Tests
             var seen = new HashSet<Texture>();
             Host.RunUntil(() => seen.Add(image.texture) && seen.Count == 2, 0.5f);
             Assert.Equal(2, seen.Count);
+
+            var picture = Find<NFTStreamManager>().NFTDataList.GetNFTData("F1");
+            display.ShowUI(picture);
+            Host.Run(0.5f);
+            Assert.Same(picture.Images.GetKeyTexturePair(TextureKeys.IMAGE).Texture, image.texture);
             NoScriptErrors();
         }
 

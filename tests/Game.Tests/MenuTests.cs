@@ -85,6 +85,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Loading_a_slot_from_the_start_menu_closes_it_and_escape_later_opens_the_main_menu()
+        {
+            LoadMenu();
+            Menu.StartGameMenuShow();
+            Host.Run(0.3f);
+            SaveManager.Instance.Save("continue");
+
+            Menu.LoadStart(Menu.LoadButtonsList1[0].transform.Find("Label0").GetComponent<TMP_Text>());
+            Host.Run(0.6f);
+            Assert.False(Menu.MainMenuCanvas.enabled || Menu.startMenuOpen || Menu.mainMenu);
+            Assert.True(Menu.hero.enabled);
+
+            pause.ResumeGame();
+            Host.Press(KeyCode.Escape);
+            Host.Run(0.2f);
+            Assert.True(Menu.MainMenuCanvas.enabled && Menu.canvasAnimator.GetBool("canvasEnabled"));
+            NoScriptErrors();
+        }
+
+        [Fact]
         public void Pages_open_only_while_their_menu_is_up_and_a_second_open_does_nothing()
         {
             LoadMenu();

@@ -200,10 +200,15 @@ namespace Game.Tests
             Leave();
             chair.velocity = Vector3.right;
             Enter(push);
-            var played = new List<AudioClip>();
-            for (int i = 0; i < 6; i++) { Host.Frame(); played.Add(push.GetComponent<AudioSource>().clip); }
-            Assert.True(push.GetComponent<AudioSource>().isPlaying);
-            Assert.All(played.Zip(played.Skip(1)), pair => Assert.NotSame(pair.First, pair.Second));
+            var source = push.GetComponent<AudioSource>();
+            var first = source.clip;
+            var played = new HashSet<AudioClip>();
+            for (int i = 0; i < 30; i++) { Host.Frame(); played.Add(source.clip); }
+            Assert.True(source.isPlaying);
+            Assert.Equal(new[] { first }, played);
+            Host.Run(0.6f);
+            Assert.True(source.isPlaying);
+            Assert.NotSame(first, source.clip);
             Leave(2.1f);
             Assert.False(push.GetComponent<AudioSource>().isPlaying);
         }
@@ -265,6 +270,7 @@ namespace Game.Tests
                 sky = Target("SkyViewer", 20).With<EnterSkyViewerOnHit>();
                 (sky.clickSound, sky.canvasAnimator, sky.skyViewerCanvas, sky.pauseObject, sky.timer) = (Scenes.Sound("SkyClick"), Scenes.Add<Animator>("SkyCanvasAnimator"), pause.mainMenu.skyViewerCanvas, pause, 0.5f);
                 sky.coll = sky.GetComponent<Collider>();
+                Scenes.Box("Wall", new Vector3(30, 1.5f, 3), Vector3.one);
             });
             pause.ResumeGame();
             var hero = pause.mainMenu.hero.transform;
@@ -274,8 +280,12 @@ namespace Game.Tests
                 Click();
             }
 
+            var crosshair = Scenes.Get<UnityEngine.UI.Image>(Find<ObjectRaycast>(), "crosshair");
             ClickAt(0);
             Assert.True(bell.clickSound.isPlaying && bell.objectRenderer.enabled);
+            Assert.Equal(Color.cyan, crosshair.color);
+            ClickAt(30);
+            Assert.Equal(Color.white, crosshair.color);
             Host.Run(1.1f);
             Assert.False(bell.objectRenderer.enabled);
             ClickAt(0);
@@ -297,6 +307,8 @@ namespace Game.Tests
             Host.Run(0.6f);
             Assert.False(PauseManager.paused || sky.skyViewerCanvas.enabled || sky.canvasAnimator.GetBool("CanvasSequence"));
             Assert.True(sky.coll.enabled);
+            ClickAt(20);
+            Assert.True(sky.skyViewerCanvas.enabled);
             NoScriptErrors();
         }
 
