@@ -67,7 +67,7 @@ namespace NFTStreaming {
 
                 // The frame texture takes the GIF's logical screen size, not the size of any
                 // single frame.
-                textureToDisplay = new Texture2D((int)GifImage.screen.width, (int)GifImage.screen.height);
+                textureToDisplay = new Texture2D(GifImage.screen.width, GifImage.screen.height);
 
             }
             processingGif = false;

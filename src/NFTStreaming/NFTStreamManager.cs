@@ -615,7 +615,7 @@ namespace NFTStreaming
             return false;
         }
 
-        public (bool result1, bool result2) ParsePreDownloadStream(NFTData nftData)
+        public (bool VideoStreamUsed, bool AudioStreamUsed) ParsePreDownloadStream(NFTData nftData)
         {
             bool VideoStreamUsed = false;
             bool AudioStreamUsed = false;
